@@ -21,7 +21,7 @@ namespace MMWebInterface
 			// The buffer is allocated unmanaged and sized to hold a single native string object;
 			// it is constructed in place rather than by a constructor call, so the string starts
 			// empty before any error is written.
-			ATL.CStringW* pString = (ATL.CStringW*)Marshal.AllocHGlobal(4);
+			ATL.CStringW* pString = (ATL.CStringW*)Marshal.AllocHGlobal(sizeof(ATL.CStringW));
 			// An allocation failure leaves the pointer null, and ErrorMsg then returns null
 			// instead of reading unconstructed memory.
 			if (pString != null)
@@ -46,13 +46,11 @@ namespace MMWebInterface
 		}
 
 		/// <summary>
-		/// Suppresses finalization first so that the explicit Finalize call is the only cleanup run
-		/// for this object.
+		/// Suppresses finalization, so no finalizer runs for this object.
 		/// </summary>
 		protected void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 
@@ -224,7 +222,7 @@ namespace MMWebInterface
 	/// <summary>
 	/// Summary description for AlertsManager.
 	/// </summary>
-	public class AlertsManager : ArrayMgrConnection
+	public partial class AlertsManager : ArrayMgrConnection
 	{
 		public unsafe bool Connect(
 			string server, ushort port, string user, 
@@ -246,14 +244,13 @@ namespace MMWebInterface
 		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 
 	/// <summary>
 	/// Summary description for MessageProps.
 	/// </summary>
-	public class MessageProps
+	public partial class MessageProps
 	{
 		private string m_messageName;
 		private string m_edition;
@@ -579,7 +576,6 @@ namespace MMWebInterface
 		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 
@@ -821,7 +817,7 @@ namespace MMWebInterface
 			{
 				// Allocates one pointer-sized unmanaged slot and sets it to null, so native code
 				// can fill in its context through ContextPtr.
-				m_pContext = (int**)Marshal.AllocHGlobal(4);
+				m_pContext = (int**)Marshal.AllocHGlobal(IntPtr.Size);
 				*m_pContext = null;
 			}
 		}
@@ -857,7 +853,6 @@ namespace MMWebInterface
 		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 
@@ -937,7 +932,6 @@ namespace MMWebInterface
 		public void __dtor()
 		{
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 	}
 
@@ -998,7 +992,7 @@ namespace MMWebInterface
 		/// </summary>
 		public unsafe static implicit operator SearchParams *(MessageSearchParams copyFrom)
 		{
-			SearchParams* pRetVal = (SearchParams *)Marshal.AllocHGlobal(80);
+			SearchParams* pRetVal = (SearchParams *)Marshal.AllocHGlobal(sizeof(SearchParams));
 			pRetVal->m_blockNumber = copyFrom.m_blockNumber;
 			pRetVal->m_actionType = copyFrom.m_actionType;
 			pRetVal->m_classification = copyFrom.m_classification;
@@ -1027,6 +1021,10 @@ namespace MMWebInterface
 			{
 				return m_consoleEndTime;
 			}
+			set
+			{
+				m_consoleEndTime = value;
+			}
 		}
 
 		public DateTime StartTime
@@ -1034,6 +1032,10 @@ namespace MMWebInterface
 			get
 			{
 				return m_consoleStartTime;
+			}
+			set
+			{
+				m_consoleStartTime = value;
 			}
 		}
 	}

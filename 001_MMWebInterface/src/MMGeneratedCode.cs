@@ -778,7 +778,7 @@ namespace MMWebInterface
 	///For Help: Review the MailMarshal SE Administration Guide chapter on the Web Service
 	///		 or the methods available in the C++ object CConsoleManager in Console.dll
 	///</summary>
-	public class ServerManager : ArrayMgrConnection
+	public partial class ServerManager : ArrayMgrConnection
 	{
 		/// <summary>
 		/// This is a static field and not readonly, so one value is shared by every ServerManager
@@ -991,7 +991,7 @@ namespace MMWebInterface
 	///For Help: Review the MailMarshal SE Administration Guide chapter on the Web Service
 	///		 or the methods available in the C++ object CQuarantineManager in Console.dll
 	///</summary>
-	public class QuarantineManager  : ArrayMgrConnection
+	public partial class QuarantineManager  : ArrayMgrConnection
 	{
 		unsafe private LantaLia.RPCClient.CQuarantineManager*  m_pQM;
 
@@ -1025,9 +1025,8 @@ namespace MMWebInterface
 						NativeHelpers.ThrowHResult( -0x7ff8ffa9 );
 						return;
 					}
-					// Elements are addressed with a stride of 40 bytes. For example, element 2 is
-					// at m_p + 80.
-					int arr_mem = msgProps->m_p + i * 40;
+					// Elements are addressed with a stride of one native message key.
+					IntPtr arr_mem = msgProps->m_p + i * sizeof(MessageKeyItem);
 					MessageProps.op_ProcessMessageKey( managedMsgProps[i], arr_mem );
 				}
 			}
@@ -1069,7 +1068,7 @@ namespace MMWebInterface
 	///For Help: Review the MailMarshal SE Administration Guide chapter on the Web Service
 	///		 or the methods available in the C++ object CSpamManager in Console.dll
 	///</summary>
-	public class SpamManager : ArrayMgrConnection
+	public partial class SpamManager : ArrayMgrConnection
 	{
 		private unsafe LantaLia.RPCClient.CSpamManager* m_pSM;
 
