@@ -74,14 +74,13 @@ namespace MMWebInterface
 					LantaLia.RPCClient.ax* tmpPtr = copyFrom;
 					for( int i = 0; i < m_noThreads; i++ )
 					{
-						// Each thread record is located by adding a byte offset to
+						// Each thread record is located by adding an element offset to
 						// m_threadSender_ptr, so records must sit back to back. For example, with
-						// 3 threads the offsets are 0, 48 and 96.
+						// 3 threads the offsets are 0, 1 and 2.
 						m_threadDetails[i] = new MMSenderThreadDetails( threadOffset + tmpPtr->m_threadSender_ptr );
-						// This stride must equal the native record size. If the native layout
-						// changes and this value does not, every thread after the first is read
-						// from the wrong bytes.
-						threadOffset += 48; //size of ThreadSender struct
+						// Pointer arithmetic advances in whole records, so the stride is one
+						// record whatever the native record size.
+						threadOffset += 1; //one ThreadSender struct
 					}
 				}
 			}
@@ -231,13 +230,10 @@ namespace MMWebInterface
 					LantaLia.RPCClient.av* tmpPtr = copyFrom;
 					for( int i = 0; i < m_noThreads; i++ )
 					{
-						// The same pointer-plus-offset walk as the Sender, with a stride of 40
-						// bytes per ThreadReceiver record. For example, with 2 threads the offsets
-						// are 0 and 40.
+						// The same pointer-plus-offset walk as the Sender, with a stride of one
+						// ThreadReceiver record. For example, with 2 threads the offsets are 0 and 1.
 						m_threadDetails[i] = new MMReceiverThreadDetails( threadOffset + tmpPtr->m_threadReceiver_ptr );
-						// This stride must match the native ThreadReceiver size exactly. A
-						// mismatch makes every record after the first misaligned.
-						threadOffset += 40; //ThreadReceiver struct - no padding
+						threadOffset += 1; //one ThreadReceiver struct
 					}
 				}
 			}
@@ -334,7 +330,7 @@ namespace MMWebInterface
 	///<summary>
 	///Information about a MailMarshal service
 	///</summary> 
-	public class MMServiceInfo
+	public partial class MMServiceInfo
 	{
 		private int		m_serviceId;
 		private string	m_name;
@@ -370,7 +366,7 @@ namespace MMWebInterface
 	///<summary>
 	///Information about a MailMarshal server
 	///</summary> 
-	public class MMServerInfo
+	public partial class MMServerInfo
 	{
 		private int		m_serverId;
 		private string	m_serverName;
@@ -526,12 +522,11 @@ namespace MMWebInterface
 				StatsCount* pStructStatsCount = pArrayStats->m_pStatsThreats;
 				for( uint i=0; i<(uint)arrayStats->m_numThreats; i++ )
 				{
-					// The record address is built by adding a byte offset to the base pointer cast
-					// to int. This arithmetic assumes a pointer fits in 32 bits.
-					m_pThreats[i] = new MMStatsCount( (StatsCount*)((int)pStructStatsCount + offset) );
-					// The stride of 12 bytes is three 4-byte fields per StatsCount record. For
-					// example, the third record starts 24 bytes after the first.
-					offset += 4 * 3;
+					// The record address is built by adding a byte offset to the base pointer.
+					m_pThreats[i] = new MMStatsCount( (StatsCount*)((byte*)pStructStatsCount + offset) );
+					// The stride is the size of one StatsCount record. For example, the third
+					// record starts two records after the first.
+					offset += sizeof(StatsCount);
 				}
 			}
 
@@ -549,10 +544,9 @@ namespace MMWebInterface
 				StatsCount* pStructStatsCount = pArrayStats->m_pStatsFolders;
 				for( uint i=0; i<(uint)arrayStats->m_numFolders; i++ )
 				{
-					// The offset arithmetic matches the threat loop, so both loops must change
-					// together if StatsCount grows.
-					m_pFolders[i] = new MMStatsCount( (StatsCount*)((int)pStructStatsCount + offset) );
-					offset += 4 * 3;
+					// The offset arithmetic matches the threat loop.
+					m_pFolders[i] = new MMStatsCount( (StatsCount*)((byte*)pStructStatsCount + offset) );
+					offset += sizeof(StatsCount);
 				}
 			}
 		}
@@ -953,7 +947,7 @@ namespace MMWebInterface
 	///Accessed by QuarantineManager.GetMessage method
 	///Contains details about a specific 'day' of messages
 	///</summary>
-	public class MailDayFolder
+	public partial class MailDayFolder
 	{
 		private DateTime m_startTime;
 		private DateTime m_endTime;

@@ -30,6 +30,7 @@ namespace MMWebInterface
 	///</summary>
 	public enum MMConsoleFolderType
 	{
+		ftArchive		= 5,
 		ftContainer		= 4,
 		ftTrash			= 3,
 		ftParking		= 2,
@@ -74,6 +75,8 @@ namespace MMWebInterface
 	///</summary>
 	public enum ActionType
 	{
+		atForwardTo				= 6,
+		atCopyOrMove			= 5,
 		atDeleted				= 4,
 		atQuarantineProcess		= 3,
 		atClassification		= 2,
@@ -154,7 +157,8 @@ namespace MMWebInterface
 		mmsPop3					= 3,
 		mmsSender				= 2,
 		mmsEngine				= 1,
-		mmsReceiver				= 0 
+		mmsReceiver				= 0,
+		mmsNone					= -1
 	}
 
 	///<summary>
@@ -172,6 +176,10 @@ namespace MMWebInterface
 	///</summary>
 	public enum SSMAuthMode
 	{
+		Combined		= 4,
+
+		LoginBy			= 3,
+
 		ssmAuthNTLM		= 2,
 
 		ssmAuthForms	= 1,
@@ -243,6 +251,7 @@ namespace MMWebInterface
 		/// This enum shares the at prefix with ActionType but has different meanings, so the two
 		/// must not be converted into each other.
 		/// </summary>
+		atRetryDeliveryIn	= 8,
 		atServerUnavailable = 7,
 		atServiceNotRunning = 6,
 		atDiskSpace			= 5,
