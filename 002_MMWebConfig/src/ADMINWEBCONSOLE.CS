@@ -69,6 +69,7 @@ namespace MMWebConfig
 				if (m_virtualDirectoryName.Length > 0)
 				{
 					InitializeControls();
+					SetModified(false); // filling the controls is not a change
 					m_isInitialized = true;
 					return true;
 				}

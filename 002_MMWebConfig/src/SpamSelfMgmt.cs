@@ -41,6 +41,7 @@ namespace MMWebConfig
 		private System.Windows.Forms.GroupBox groupBox4;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.Button viewEditUserAuth;
+		private System.Windows.Forms.Button advancedButton;
 
 		private Spam_WebSiteSettings webSiteSettings = null;
 
@@ -514,6 +515,7 @@ namespace MMWebConfig
 			this.groupBoxUI = new System.Windows.Forms.GroupBox();
 			this.groupBox4 = new System.Windows.Forms.GroupBox();
 			this.label7 = new System.Windows.Forms.Label();
+			this.advancedButton = new System.Windows.Forms.Button();
 			this.groupBox2.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.groupBoxUI.SuspendLayout();
@@ -758,9 +760,20 @@ namespace MMWebConfig
 			this.label7.Text = "Change how the digest emails sent to users refer to the Spam Quarantine Managemen" +
 				"t website.";
 			// 
+			// advancedButton
+			// 
+			this.advancedButton.FlatStyle = System.Windows.Forms.FlatStyle.System;
+			this.advancedButton.Location = new System.Drawing.Point(264, 448);
+			this.advancedButton.Name = "advancedButton";
+			this.advancedButton.Size = new System.Drawing.Size(88, 23);
+			this.advancedButton.TabIndex = 7;
+			this.advancedButton.Text = "A&dvanced...";
+			this.advancedButton.Click += new System.EventHandler(this.advancedButton_Click);
+			// 
 			// SpamSelfMgmt
 			// 
 			this.ClientSize = new System.Drawing.Size(360, 493);
+			this.Controls.Add(this.advancedButton);
 			this.Controls.Add(this.groupBox4);
 			this.Controls.Add(this.groupBox2);
 			this.Controls.Add(this.groupBox1);
@@ -790,6 +803,17 @@ namespace MMWebConfig
 			//show the user auth mode dialog
 			UserAuthMode authMode = new UserAuthMode(spamManager, ssmAuthMode, enableAD);
 			authMode.ShowDialog(this);
+		}
+
+		private void advancedButton_Click(object sender, System.EventArgs e)
+		{
+			if (!m_isInitialized)
+				return;
+			SpamMgmt_Advanced advanced = new SpamMgmt_Advanced(webSiteSettings);
+			advanced.ShowDialog(this);
+			// The advanced settings are saved with the rest of the tab.
+			if (advanced.m_isModified)
+				SetModified(true);
 		}
 
 		private bool GetAuthenticationMode(out MMWebInterface.SpamManager spamManager, out MMWebInterface.SSMAuthMode authMode, out bool enableAD)

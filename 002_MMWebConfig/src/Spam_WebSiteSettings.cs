@@ -23,8 +23,8 @@ namespace MMWebConfig
 		}
 		
 		/// <summary>
-		/// Machine key and session state settings are never created or loaded here, so those fields
-		/// stay null.
+		/// Loads every sub-setting, including the machine key and session state settings that the
+		/// advanced settings form edits.
 		/// </summary>
 		public void Load()
 		{
@@ -36,11 +36,15 @@ namespace MMWebConfig
 			siteURLSettings = new Spam_SiteURLSettings();
 			authenticationSettings = new Spam_AuthenticationSettings();
 			uiSettings = new Spam_UISettings();
+			machineKeySettings = new Spam_MachineKeySettings();
+			sessionStateSettings = new Spam_SessionStateSettings();
 
 			arrayManagerSettings.Load(xmlDocument);
 			siteURLSettings.Load(xmlDocument);
 			authenticationSettings.Load(xmlDocument);
 			uiSettings.Load(xmlDocument);
+			machineKeySettings.Load(xmlDocument);
+			sessionStateSettings.Load(xmlDocument);
 		}
 
 		/// <summary>
@@ -57,6 +61,8 @@ namespace MMWebConfig
 			arrayManagerSettings.Save(xmlDocument);			
 			authenticationSettings.Save(xmlDocument);
 			uiSettings.Save(xmlDocument);
+			machineKeySettings.Save(xmlDocument);
+			sessionStateSettings.Save(xmlDocument);
 						
 			xmlDocument.Save(webDirPath + "\\Web.config");
 		}

@@ -26,7 +26,7 @@ namespace MMWebMail
 			ushort arrayMgrPort = System.Convert.ToUInt16(appSettings.Get("arrayMgrPort").ToString());
 			string arrayMgrUser = appSettings.Get("arrayMgrUser");
 			string arrayMgrDomain = appSettings.Get("arrayMgrDomain");
-			string arrayMgrPassword = MMWebLibrary.PasswordEncrypt.Decrypt(appSettings.Get("arrayMgrPassword"), "<password-key>", "<init-vector>");
+			string arrayMgrPassword = MMWebLibrary.PasswordEncrypt.Decrypt(appSettings.Get("arrayMgrPassword"), "KEY_PLACEHOLDER_", "IV_PLACE");
 			string siteURL = appSettings.Get("siteURL");
 			
 			try

@@ -20,7 +20,7 @@ namespace MMWebMail
                 session["arrayMgrPort"] = appSettings.Get("arrayMgrPort");
                 session["arrayMgrUser"] = appSettings.Get("arrayMgrUser");
                 session["arrayMgrDomain"] = appSettings.Get("arrayMgrDomain");
-                session["arrayMgrPassword"] = MMWebLibrary.PasswordEncrypt.Decrypt(appSettings.Get("arrayMgrPassword"), "<password-key>", "<init-vector>");
+                session["arrayMgrPassword"] = MMWebLibrary.PasswordEncrypt.Decrypt(appSettings.Get("arrayMgrPassword"), "KEY_PLACEHOLDER_", "IV_PLACE");
             }
 		}
 	}
