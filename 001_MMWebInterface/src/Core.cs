@@ -128,7 +128,7 @@ namespace MMWebInterface
 	/// <summary>
 	/// Summary description for MMAlert.
 	/// </summary>
-	public class MMAlert
+	public partial class MMAlert
 	{
 		public MMAlert()
 		{
