@@ -206,7 +206,7 @@ namespace MMWebMail
 				Session["CurrentUser"] = addressDropDownList.SelectedValue;
 				// availablePageCount is only set by this call, so SetupPagingControls needs it to
 				// run first in the same request.
-				Session["DataArray"] = DataSource.GetDataSource(Session).GetMailDataPage((string)Session["CurrentUser"], selectedFolder, MMPage.m_pageSize, (int)Session["pageIndex"], out availablePageCount, (string)Session["emailSortOrder"],(bool)Session["ascendingSort"], Server);
+				Session["DataArray"] = DataSource.GetDataSource(Session).GetMailDataPage((string)Session["CurrentUser"], selectedFolder, MMPage.m_pageSize, (int)Session["pageIndex"], ref availablePageCount, (string)Session["emailSortOrder"],(bool)Session["ascendingSort"], Server);
 				Session["AvailablePages"] = availablePageCount;
 				BindGrid();
 			}

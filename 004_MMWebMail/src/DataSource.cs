@@ -457,7 +457,7 @@ namespace MMWebMail
         public String GetMessageBody( EmailData emailmessage ) {
             ConnectQuarantineManager();
             MessageProps    messageProps = new MessageProps();
-            MessageDetails  messageDetail = new MessageDetails();
+            MMWebInterface.MessageDetails  messageDetail = new MMWebInterface.MessageDetails();
             
 			messageProps.MessageName	= emailmessage.messageName;
 			messageProps.Edition		= emailmessage.edition;
@@ -493,7 +493,7 @@ namespace MMWebMail
 			}
 
 			if (!quarantineManager.DeleteMessage(deletedBy, deletedMessages, 
-				DelMessageFlag.dsDeleteMessage, MessageDeletedValue.dsdtUserMessages))
+				DelMessageFlag.dmfDelete, MessageDeletedValue.delSSM))
 				throw new System.Exception("Could not delete message: " + quarantineManager.ErrorMsg);
 		}
 
@@ -501,7 +501,7 @@ namespace MMWebMail
 		{
 			ConnectQuarantineManager();
             
-            ProccessMessageFlags messageFlags = ProccessMessageFlags.dsSendToMailServer | ProccessMessageFlags.dsReleaseMessage;
+            ProccessMessageFlags messageFlags = ProccessMessageFlags.pmOutput | ProccessMessageFlags.pmDelete;
 			MessageProps[] passedMessages = new MessageProps[1];
 			passedMessages[0] = new MessageProps();
 
@@ -532,7 +532,7 @@ namespace MMWebMail
         {
             ConnectQuarantineManager();
             
-            ProccessMessageFlags messageFlags = ProccessMessageFlags.dsSendToMailServer | ProccessMessageFlags.dsReleaseMessage;
+            ProccessMessageFlags messageFlags = ProccessMessageFlags.pmOutput | ProccessMessageFlags.pmDelete;
             MessageProps[] passedMessages = new MessageProps[1];
             passedMessages[0] = new MessageProps();
             

@@ -1,0 +1,26 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="MMWebMail.Delegates" %>
+<%@ Register TagPrefix="mm" TagName="FooterMenu" Src="FooterMenu.ascx" %>
+<html>
+<head>
+<title>Spam Quarantine Management - Delegates</title>
+<script type="text/javascript" src="MMWebMail.js"></script>
+</head>
+<body>
+<form id="Form1" method="post" runat="server">
+<p><asp:HyperLink id="homeImageHyperlink" runat="server" NavigateUrl="MainMenu.aspx">Home</asp:HyperLink> |
+<asp:HyperLink id="mainMenuHyperlink" runat="server" NavigateUrl="MainMenu.aspx">Main menu</asp:HyperLink> |
+<asp:HyperLink id="logoutHyperlink" runat="server">Log out</asp:HyperLink></p>
+<h2><asp:Label id="Label1" runat="server">Delegates</asp:Label></h2>
+<p><asp:Label id="Label2" runat="server">These people may review and release or delete my blocked mail.</asp:Label></p>
+<p><asp:Label id="messageLabel" runat="server">Email address</asp:Label>
+<asp:TextBox id="addressTextBox" runat="server" Columns="35" />
+<asp:Button id="addButton" runat="server" Text="Add" />
+<asp:Label id="exampleLabel" runat="server">(someone@example.com)</asp:Label>
+<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" EnableClientScript="false" Display="Dynamic" /></p>
+<p><asp:ListBox id="delegateList" runat="server" SelectionMode="Multiple" Rows="8" Width="300" /></p>
+<p><asp:Button id="editDelegate" runat="server" Text="Edit" />
+<asp:Button id="removeDelegate" runat="server" Text="Remove" /></p>
+<mm:FooterMenu id="footerMenu" runat="server" Pageid="delegate" />
+</form>
+</body>
+</html>
