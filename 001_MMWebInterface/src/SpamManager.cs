@@ -159,6 +159,14 @@ namespace MMWebInterface
 			enableAD = ad != 0;
 		}
 
+		///<summary>
+		///Sets the end-user authentication mode on the Array Manager
+		///</summary>
+		public unsafe bool SetAuthenticationMode( SSMAuthMode authMode, bool enableAD )
+		{
+			return m_pSM->SetAuthenticationMode( (int)authMode, enableAD ? 1 : 0, m_pErrorString );
+		}
+
 		private static unsafe string[] ToStrings( char** pList, uint count )
 		{
 			string[] list = new string[count];

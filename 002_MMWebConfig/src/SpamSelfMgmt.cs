@@ -802,7 +802,9 @@ namespace MMWebConfig
 
 			//show the user auth mode dialog
 			UserAuthMode authMode = new UserAuthMode(spamManager, ssmAuthMode, enableAD);
-			authMode.ShowDialog(this);
+			// SaveSettings sets the site's authentication from the mode, so a new mode is saved with the tab.
+			if(authMode.ShowDialog(this) == DialogResult.OK)
+				SetModified(true);
 		}
 
 		private void advancedButton_Click(object sender, System.EventArgs e)

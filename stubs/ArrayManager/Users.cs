@@ -258,5 +258,13 @@ namespace ArrayManager
 				return m_state.UserAuthentication;
 			}
 		}
+
+		public void SetAuthenticationMode(int mode, bool enableAD)
+		{
+			lock (m_state)
+			{
+				m_state.UserAuthentication = new UserAuthentication { Mode = mode, EnableAD = enableAD };
+			}
+		}
 	}
 }

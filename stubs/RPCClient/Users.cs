@@ -34,6 +34,7 @@ namespace LantaLia.RPCClient
 		List<string> GetDelegaters(string user);
 		/// <summary>The user authentication mode (SSMAuthMode value) and whether Active Directory is used.</summary>
 		UserAuthentication GetAuthenticationMode();
+		void SetAuthenticationMode(int mode, bool enableAD);
 	}
 
 	public partial class ArrayState
@@ -195,6 +196,11 @@ namespace LantaLia.RPCClient
 			*mode = auth.Mode;
 			*enableAD = auth.EnableAD ? 1 : 0;
 			return true;
+		}
+
+		public bool SetAuthenticationMode(int mode, int enableAD, ATL.CStringW* err)
+		{
+			return m_binding.Call(err, s => s.SetAuthenticationMode(mode, enableAD != 0));
 		}
 
 		/// <summary>A native array of native strings.</summary>

@@ -152,5 +152,19 @@ namespace MMWeb.Tests
 			Assert.Equal(SSMAuthMode.Combined, mode);
 			Assert.True(enableAD);
 		}
+
+		[Fact]
+		public void SetsTheAuthenticationMode()
+		{
+			SpamManager manager = Site();
+			SSMAuthMode mode = SSMAuthMode.LoginBy;
+			bool enableAD = true;
+			Assert.True(manager.SetAuthenticationMode(SSMAuthMode.ssmAuthNTLM, false));
+			manager.GetAuthenticationMode(ref mode, ref enableAD);
+			Assert.Equal(SSMAuthMode.ssmAuthNTLM, mode);
+			Assert.False(enableAD);
+			// the other tests read the sample's mode
+			Assert.True(manager.SetAuthenticationMode(SSMAuthMode.Combined, true));
+		}
 	}
 }
