@@ -53,7 +53,7 @@ namespace MMWebConsole
 			m_selFolder = m_consoleFolder.GetFolder(m_folderId);
 			m_folderPath = m_consoleFolder.GetTreePath(m_selFolder);
 			// Archive folders list mails directly and are shown by Mails.aspx.
-			if (m_selFolder.FolderType == (int)MMConsoleFolderType.cftArchive)
+			if (m_selFolder.FolderType == (int)MMConsoleFolderType.ftArchive)
 			{
 				Response.Redirect("Mails.aspx?folderid=" + m_folderId);
 				return;

@@ -51,7 +51,7 @@ namespace MMWebConsole
 				Request.QueryString["ShowFrom"] == null 
 				)
 			{
-				AddToSession(MMPage.SessionVariables.svCurrentError, "Badly formed request to get attachments");
+				AddToSession(SessionVariables.svCurrentError, "Badly formed request to get attachments");
 				// Server.Transfer ends the current request, so the parsing below never runs
 				// without all three parameters.
 				Server.Transfer("Error.aspx");
@@ -85,7 +85,7 @@ namespace MMWebConsole
 
 			l_Mails.OpenMailDetail(l_Msg, ref l_msgDetails, ref l_msgDetailContext);
 			MessageComponent	curItem = 
-				l_msgDetails.get_Components((uint)m_CompIdx);
+				l_msgDetails[(uint)m_CompIdx];
 			Response.ContentType = GetMimeType(curItem);
 			MessageComponentData mailComponentData = new MessageComponentData(MAX_DATA_SIZE);
 			// The component is read in chunks of up to 0x4000 (16384) bytes, with the offset
@@ -113,7 +113,7 @@ namespace MMWebConsole
 
 			l_Mails.OpenMailDetail(l_Msg, ref l_msgDetails, ref l_msgDetailContext);
 			MessageComponent	curItem = 
-				l_msgDetails.get_Components((uint)m_CompIdx);
+				l_msgDetails[(uint)m_CompIdx];
 			Response.ContentType = GetMimeType(curItem);
 			
 			// Trim off the full path on the attachment

@@ -48,7 +48,8 @@ namespace MMWebConsole
 		paMoveNext = 5,
 		paMovePrev = 6,
 		paSearchAgain = 7,
-		paEmptyRecycleBin = 8
+		paEmptyRecycleBin = 8,
+		paDeleteSelected = 9
 	}
 
 	public enum PageNav

@@ -84,9 +84,9 @@ namespace MMWebConsole
 
                     // keep login credentials in session, so we can re-connect in the event of inactivity
                     MMWebConsoleSession session = new MMWebConsoleSession(Session);
-                    session.AddToSession(MMPage.SessionVariables.svNTUsername, m_login.UserName);
-                    session.AddToSession(MMPage.SessionVariables.svNTDomain, m_login.DomainName);
-                    session.AddToSession(MMPage.SessionVariables.svNTPassword, m_pwd);
+                    session.AddToSession(SessionVariables.svNTUsername, m_login.UserName);
+                    session.AddToSession(SessionVariables.svNTDomain, m_login.DomainName);
+                    session.AddToSession(SessionVariables.svNTPassword, m_pwd);
 
                     DoRedirect();
                 }

@@ -41,7 +41,7 @@ namespace MMWebConsole
 
 			// Only Windows auth mode sends the signed-in user's stored credentials; other modes
 			// connect with empty user, domain and password.
-			if(System.Convert.ToInt16(appSettings.Get("authMode")) == (int)MMConsoleAuthMode.amWindows)
+			if(System.Convert.ToInt16(appSettings.Get("authMode")) == (int)MMWCAuthenticationModes.amWindows)
 			{
 				m_arrayMgrUser = sessObj.GetFromSession(SessionVariables.svNTUsername) as string;
 				m_arrayMgrDomain = sessObj.GetFromSession(SessionVariables.svNTDomain) as string;

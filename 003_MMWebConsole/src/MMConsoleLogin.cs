@@ -83,7 +83,7 @@ namespace MMWebConsole
 				MMSecurityRights rights = m_validate.CheckAccess();			
 				// Connecting only proves the credentials; the console also requires the
 				// CONSOLE_USE right.
-				if (0 == (rights & MMSecurityRights.CONSOLE_USE))
+				if (0 == (rights & MMSecurityRights.srConsoleConnect))
 				{
 					// Login successful, but no access rights.
 					errMsg = "You have insufficient access rights to use the MailMarshal Console on this server / array.";

@@ -242,7 +242,7 @@ namespace MMWebConsole
 		public void DeleteMessages(MessageProps[] messages, DelMessageFlag flag)
 		{
 			ConnectQuarantineManager();
-			if(!m_quarantineManager.DeleteMessage(null, messages, flag, MessageDeletedValue.MESSAGE_DELETED_BY_CONSOLE))
+			if(!m_quarantineManager.DeleteMessage(null, messages, flag, MessageDeletedValue.delConsole))
 			{
 				throw new Exception("Could not delete message(s): " + m_quarantineManager.ErrorMsg);
 			}

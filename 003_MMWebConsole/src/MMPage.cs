@@ -18,7 +18,7 @@ namespace MMWebConsole
 	/// aspx pages.  This class checks the session state, and sets/gets session
 	/// variables to simplify the aspx.cs code.
 	/// </summary>
-	public class MMPage : System.Web.UI.Page
+	public partial class MMPage : System.Web.UI.Page
 	{
 		//Used by other objects
 		static protected int m_pageSize = 0;
@@ -203,7 +203,7 @@ namespace MMWebConsole
 			if( folders.ContainsKey(folderId) )
 			{
 				MailFolder folder = (MailFolder) folders[folderId];
-				if(folder.FolderType == ((int)MMConsoleFolderType.RecycleBin))
+				if(folder.FolderType == ((int)MMConsoleFolderType.ftTrash))
 				{
 					isRecycleBin = true;
 				}
@@ -281,14 +281,14 @@ namespace MMWebConsole
                 }
 
                 //check deleted status of msg, mails in the recycle bin are skipped on request
-                if (m.Deleted == MessageDeletedValue.in_recycle_bin)
+                if (m.Deleted == MessageDeletedValue.delTrash)
                 {
                     if (removeTrashedMails)
                     {
                         continue;
                     }
                 }
-                else if (m.Deleted != MessageDeletedValue.never_delete)
+                else if (m.Deleted != MessageDeletedValue.delNormal)
                 {
                     continue;
                 }
@@ -666,7 +666,7 @@ namespace MMWebConsole
 
 		protected bool IsContainer(MMConsoleFolderType folderType)
 		{
-			return folderType == MMConsoleFolderType.Container;
+			return folderType == MMConsoleFolderType.ftContainer;
 		} 
 
 		public static string[] MakeMailIDArray(string[] btnIDs)

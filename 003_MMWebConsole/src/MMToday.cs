@@ -75,6 +75,7 @@ namespace MMWebConsole
 				m_countMessageStyle = "COLOR:white;";
 
 			m_licenseDetails = consoleServers.GetLicense();
+			m_userCount = consoleServers.GetUserCount();
 			if( m_licenseDetails.UnlimitedTime )
 			{
 				m_licenseExpiry = "Never";
@@ -145,25 +146,25 @@ namespace MMWebConsole
 			{
 				switch( (MMWebInterface.MMStatsLogThreatType) threat.ID )
 				{
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_HostBlacklisted:
+					case MMWebInterface.MMStatsLogThreatType.sltBlockedHost:
 
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_HostBlacklistedSoft:
+					case MMWebInterface.MMStatsLogThreatType.sltBlockedNoPtr:
 						m_hostBlacklisted += threat.Count;
 						break;
 
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_RelayAttempt:
+					case MMWebInterface.MMStatsLogThreatType.sltRelayAttempt:
 						m_relayAttempts += threat.Count;
 						break;
 
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_UserBlocked:
+					case MMWebInterface.MMStatsLogThreatType.sltReceiverRule:
 						m_localPolicies += threat.Count;
 						break;
 
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_SMTPDOS:
+					case MMWebInterface.MMStatsLogThreatType.sltDOSBlocked:
 						m_dosBlocked += threat.Count;
 						break;
 
-					case MMWebInterface.MMStatsLogThreatType.MMSLTT_DHA:
+					case MMWebInterface.MMStatsLogThreatType.sltDHABlocked:
 						m_dhaBlocked += threat.Count;
 						break;
 				}
@@ -219,7 +220,7 @@ namespace MMWebConsole
 			foreach( MMWebInterface.MMAlert alert in alerts )
 			{
 				if( alert.ServerId != server.ServerId ) continue;
-				if( alert.AlertTypeId == MMWebInterface.MMAlertType.MMAT_RetryDeliveryIn ) continue;
+				if( alert.AlertTypeId == MMWebInterface.MMAlertType.atRetryDeliveryIn ) continue;
 				if( alert.Active == false ) continue;
 
 				errorList.Add( String.Format( "[{0}] {1}",

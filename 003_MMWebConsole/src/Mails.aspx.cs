@@ -322,7 +322,7 @@ namespace MMWebConsole
 		private void DeleteMails(string[] mailID)
 		{
 			MMWebInterface.MessageProps[] messages = new MMWebInterface.MessageProps[0];
-			MMWebInterface.DelMessageFlag flag = MMWebInterface.DelMessageFlag.DELETE;
+			MMWebInterface.DelMessageFlag flag = MMWebInterface.DelMessageFlag.dmfTrash;
 			bool hasMoreMails = false;
 
 			// Message props are built from the current page and show whether more mail exists,
@@ -334,7 +334,7 @@ namespace MMWebConsole
 			{
 				// In the recycle bin a delete removes mail permanently; elsewhere it only moves it
 				// to the bin.
-				flag = MMWebInterface.DelMessageFlag.DELETE_PHYSICALLY;
+				flag = MMWebInterface.DelMessageFlag.dmfDelete;
 			}			
 
 			m_mails.DeleteMessages(messages, flag);
@@ -348,7 +348,7 @@ namespace MMWebConsole
 		{ 
 			bool hasMoreMails = false;
 			MMWebInterface.MessageProps[] messages = new MMWebInterface.MessageProps[0];
-			MMWebInterface.DelMessageFlag flag = MMWebInterface.DelMessageFlag.RECOVER_FROM_RECYCLE;
+			MMWebInterface.DelMessageFlag flag = MMWebInterface.DelMessageFlag.dmfRestore;
 
 			CreateMessageProps(mailID, m_currPage, ShowMailFrom.smfMails, ref messages, ref hasMoreMails);
 

@@ -185,7 +185,7 @@ namespace MMWebConsole
                 folderIds[i] = int.Parse(folderIdStrArray[i]);
             }
 
-            MMWebInterface.MMConsoleFolder folderFactory = new MMConsoleFolder(Session);
+            MMConsoleFolder folderFactory = new MMConsoleFolder(Session);
 
             // Note we can have multiple Folder Ids so check the rights on all these folders.
             foreach(int id in folderIds)
@@ -195,12 +195,12 @@ namespace MMWebConsole
                 if(fold == null)
                     continue;
 
-                if(AccessCheck(fold, MMWebInterface.FolderRights.Write) == false)
+                if(AccessCheck(fold, MMWebInterface.FolderRights.frPassThrough) == false)
                 {
                     m_noPassThrough = true;
                 }
 
-                if(AccessCheck(fold, MMWebInterface.FolderRights.Delete) == false || fold.IsReadOnly == true)
+                if(AccessCheck(fold, MMWebInterface.FolderRights.frDelete) == false || fold.IsReadOnly == true)
                 {
                     m_noDelete = true;
                 }

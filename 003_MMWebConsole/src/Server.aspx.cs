@@ -107,7 +107,7 @@ namespace MMWebConsole
 			{
 				m_serviceId = Convert.ToInt32(Request.QueryString["ServiceId"].ToString());
 
-				if((m_serviceId != (int)MMWebInterface.MMServiceEnum.SVC_RECEIVER) && (m_serviceId != (int)MMWebInterface.MMServiceEnum.SVC_SENDER) && (m_serviceId != (int)MMWebInterface.MMServiceEnum.SVC_NONE))
+				if((m_serviceId != (int)MMWebInterface.MMServiceEnum.mmsReceiver) && (m_serviceId != (int)MMWebInterface.MMServiceEnum.mmsSender) && (m_serviceId != (int)MMWebInterface.MMServiceEnum.mmsNone))
 				{
 					AddToSession(SessionVariables.svCurrentError, "Badly formed request to Server.aspx");
 					Server.Transfer("Error.aspx");
@@ -199,7 +199,7 @@ namespace MMWebConsole
 			ServerDetails svcInfo = new ServerDetails();
 			svcInfo.Category = "Sender";
 
-			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.SVC_SENDER, ref haveSvcStatus) == true)
+			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.mmsSender, ref haveSvcStatus) == true)
 			{
 				svcInfo.IsRunning = haveSvcStatus;
 
@@ -239,7 +239,7 @@ namespace MMWebConsole
 			ServerDetails svcInfo = new ServerDetails();
 			svcInfo.Category = "Receiver";
 
-			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.SVC_RECEIVER, ref haveSvcStatus) == true)
+			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.mmsReceiver, ref haveSvcStatus) == true)
 			{
 				svcInfo.IsRunning = haveSvcStatus;
 
@@ -280,7 +280,7 @@ namespace MMWebConsole
 			svcInfo.Category = "Domains";
 			svcInfo.DomainList = new ArrayList();
 
-			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.SVC_SENDER, ref haveSvcStatus) == true)
+			if(m_serverInfo.GetServiceStatus(m_serverId, MMServiceEnum.mmsSender, ref haveSvcStatus) == true)
 			{
 				svcInfo.IsRunning = haveSvcStatus;
 
@@ -328,7 +328,7 @@ namespace MMWebConsole
 
 			switch((MMServiceEnum)m_serviceId)
 			{
-				case MMServiceEnum.SVC_RECEIVER:
+				case MMServiceEnum.mmsReceiver:
 					PopulateReceiverDetails(ref svcDetails, true);
 
 					// Display the Receiver Details
@@ -357,7 +357,7 @@ namespace MMWebConsole
 					dgReceiver.DataBind();
 					break;
 
-				case MMServiceEnum.SVC_SENDER:
+				case MMServiceEnum.mmsSender:
 					PopulateSenderDetails(ref svcDetails, true);
 
 					// Display the Sender Details

@@ -226,14 +226,14 @@ namespace MMWebConsole
 
 				if (string.Compare(ServiceName, "Receiver", true) == 0)
 				{
-					if (ServiceState == MMServiceState.STATE_RUNNING)
+					if (ServiceState == MMServiceState.ssRunning)
 						icoPath = "images/Receiver_OK.gif";
 					else
 						icoPath = "images/Receiver_Stopped.gif";
 				}
 				else if (string.Compare(ServiceName, "Sender", true) == 0)
 				{
-					if (ServiceState == MMServiceState.STATE_RUNNING)
+					if (ServiceState == MMServiceState.ssRunning)
 						icoPath = "images/Sender_OK.gif";
 					else
 						icoPath = "images/Sender_Stopped.gif";
@@ -335,15 +335,15 @@ namespace MMWebConsole
 
 				if(string.Compare(m_category, "Receiver", true) == 0)
 				{
-					m_svcId = (int)MMServiceEnum.SVC_RECEIVER;
+					m_svcId = (int)MMServiceEnum.mmsReceiver;
 				}
 				else if(string.Compare(m_category, "Sender", true) == 0)
 				{
-					m_svcId = (int)MMServiceEnum.SVC_SENDER;
+					m_svcId = (int)MMServiceEnum.mmsSender;
 				}
 				else
 				{
-					m_svcId = (int)MMServiceEnum.SVC_NONE;
+					m_svcId = (int)MMServiceEnum.mmsNone;
 				}
 				
 			}

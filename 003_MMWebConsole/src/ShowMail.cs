@@ -182,7 +182,7 @@ namespace MMWebConsole
                 m_mails.CloseMailDetail(m_context);
             }
 
-            m_msgIsInTrash = (currMsg.Deleted == MessageDeletedValue.mdvInTrashFolder);
+            m_msgIsInTrash = (currMsg.Deleted == MessageDeletedValue.delTrash);
             if (m_msgIsInTrash)
             {
                 m_FolderName = GetRecycleBinName();
@@ -197,12 +197,12 @@ namespace MMWebConsole
 		    {
 		        switch ((int)currMsg.Deleted)
 		        {
-		            case (int)MessageDeletedValue.mdvInRootFolder:
+		            case (int)MessageDeletedValue.delNormal:
                         m_showDelete = AccessCheck(currMsg.FolderId, FolderRights.frDelete) && !m_folderIsReadOnly;
-		                m_showForward = AccessCheck(currMsg.FolderId, FolderRights.frForward);
+		                m_showForward = AccessCheck(currMsg.FolderId, FolderRights.frForwardMsg);
 		                m_showRelease = AccessCheck(currMsg.FolderId, FolderRights.frRelease);
 		                break;
-		            case (int)MessageDeletedValue.mdvInTrashFolder:
+		            case (int)MessageDeletedValue.delTrash:
                         m_showDelete = AccessCheck(currMsg.FolderId, FolderRights.frDelete) && !m_folderIsReadOnly;
 		                m_showRestore = true;
                         m_showForward = m_showRelease = false;
@@ -232,7 +232,7 @@ namespace MMWebConsole
 					disp = "";
 					urlLink = "";
 					itemLength = 0;
-					MessageComponent comp = (MessageComponent)m_details.get_Components((uint)m_count);
+					MessageComponent comp = (MessageComponent)m_details[(uint)m_count];
 
 					// Images
 					if (comp.Type == "JPG" || comp.Type == "BMP" || comp.Type == "GIF" || comp.Type == "PNG")
@@ -273,7 +273,7 @@ namespace MMWebConsole
 								}
 								else
 								{
-									disp = m_mails.TranslateMailData(MailDataType.mdtPlainText, disp);
+									disp = m_mails.TranslateMailData(MailDataType.mdtText, disp);
 								}
 							}
 
@@ -343,18 +343,18 @@ namespace MMWebConsole
 			bool tmpMoreMsgs = false;
 
 			MessageProps[] selMessages = new MessageProps[0];
-			DelMessageFlag deleteOption = DelMessageFlag.dmfDeletePermanently;
+			DelMessageFlag deleteOption = DelMessageFlag.dmfDelete;
 
 			string [] msgIDs = {m_MsgIdx.ToString()};
 			CreateMessageProps(msgIDs, m_CurrPage, m_showFrom, ref selMessages, ref tmpMoreMsgs);
 
 			if (m_isRecycleBin)
 			{
-				deleteOption = DelMessageFlag.dmfDeletePermanently;
+				deleteOption = DelMessageFlag.dmfDelete;
 			}
 			else
 			{
-				deleteOption = DelMessageFlag.dmfMoveToTrashFolder;
+				deleteOption = DelMessageFlag.dmfTrash;
 			}
 
 			m_mails.DeleteMessages(selMessages, deleteOption);
@@ -371,7 +371,7 @@ namespace MMWebConsole
 			string [] msgIDs = {m_MsgIdx.ToString()};
 			CreateMessageProps(msgIDs, m_CurrPage, ShowMailFrom.smfMails,ref selMessages, ref tmpMoreMsgs);
 
-			deleteOption = DelMessageFlag.dmfRecover;
+			deleteOption = DelMessageFlag.dmfRestore;
            
 			m_mails.DeleteMessages(selMessages, deleteOption);
 			selMessages = null;
@@ -389,7 +389,7 @@ namespace MMWebConsole
 			pageViewTable.BorderWidth = new Unit(1);
 			pageViewTable.CssClass = "MailRow";
 
-			if (downloadURL.Length > 0 && AccessCheck(m_folderID, FolderRights.frViewAttachments))
+			if (downloadURL.Length > 0 && AccessCheck(m_folderID, FolderRights.frSaveToDisk))
 			{
                 AddDownloadButton(pageViewTable, downloadURL);
                 AddBlankRow(pageViewTable);

@@ -79,21 +79,21 @@ namespace MMWebConsole
 		{
 			switch (type)
 			{
-				case MXType.DNS:
+				case MXType.mxDNS:
 					return "DNS";
-				case MXType.ARecord:
+				case MXType.mxA:
 					return "A Record";
-				case MXType.DomainLiteral:
+				case MXType.mxDomainLiteral:
 					return "Domain Literal";
-				case MXType.Fallback:
+				case MXType.mxFallback:
 					return "Fallback";
-				case MXType.ForwardingHost:
+				case MXType.mxForward:
 					return "Forwarding Host";
-				case MXType.LocalDomain:
+				case MXType.mxLocalDomain:
 					return "Local Domain";
-				case MXType.Other:
+				case MXType.mxOther:
 					return "Other";
-				case MXType.SpecialRoute:
+				case MXType.mxSpecialRoute:
 					return "Special Route";
 				default:
 					return "Unknown";

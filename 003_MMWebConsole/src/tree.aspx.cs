@@ -10,6 +10,8 @@ namespace MMWebConsole
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
     using Microsoft.Web.UI.WebControls;
+    using TreeNode = Microsoft.Web.UI.WebControls.TreeNode;
+    using TreeNodeCollection = Microsoft.Web.UI.WebControls.TreeNodeCollection;
     using MMWebInterface;
 
     public class Tree : MMPage
@@ -101,14 +103,14 @@ namespace MMWebConsole
 
                 // The root link and the default contents URL share this value. A matching folder
                 // or server request later in the build can replace m_ContentsURL.
-                m_ContentsURL       = HasRight( MMSecurityRights.SECURITY_GRANT_VIEW_TODAY ) ? "MMToday.aspx" : "blank.htm" ;
+                m_ContentsURL       = HasRight( MMSecurityRights.srMailMarshalToday ) ? "MMToday.aspx" : "blank.htm" ;
                 rootNode.NavigateUrl = m_ContentsURL;
                 rootNode.Target      = "frmMails";
                 TreeView1.Nodes.Add(rootNode);
                 // Servers are built before folders, so when a server and a folder are both
                 // requested, SetSelectionAndURL for the folder runs last and its m_ContentsURL
                 // wins.
-                if ( HasRight( MMSecurityRights.SECURITY_GRANT_VIEW_SERVERS ) )
+                if ( HasRight( MMSecurityRights.srViewServerNode ) )
                 {
                     ShowServers(rootNode);
                 }
@@ -121,19 +123,19 @@ namespace MMWebConsole
                     ShowFolders(rootNode);
                 }
             
-                if ( HasRight( MMSecurityRights.SECURITY_GRANT_VIEW_MAIL_HISTORY ) )
+                if ( HasRight( MMSecurityRights.srMailHistory ) )
                 {
                     TreeNode mailHistoryNode = new TreeNode();
                     SetMailHistoryProps("Mail History", true, "History.aspx?tree=1", mailHistoryNode);
                     rootNode.Nodes.Add(mailHistoryNode);
                 }
-                if ( HasRight( MMSecurityRights.SECURITY_GRANT_VIEW_ALERTS ) )
+                if ( HasRight( MMSecurityRights.srAlertHistory ) )
                 {
                     TreeNode alertsNode = new TreeNode();
                     SetAlertsHistoryProps("Alert History", true, "Alerts.aspx", alertsNode);
                     rootNode.Nodes.Add(alertsNode);
                 }
-                if ( HasRight( MMSecurityRights.SECURITY_GRANT_VIEW_SUPPORT ) )
+                if ( HasRight( MMSecurityRights.srNewsAndSupport ) )
                 {
                     TreeNode supportNode = new TreeNode();
                     SetSupportProps("Support", true, "http://www.mailsupport.example", supportNode);
@@ -247,7 +249,7 @@ namespace MMWebConsole
             // against this encoded text.
             node.Text = Server.HtmlEncode( displayText );
 
-			if ( nodeType == MMConsoleFolderType.FOLDER_DELETED )
+			if ( nodeType == MMConsoleFolderType.ftTrash )
 			{
 				
 				if ( folder != null && folder.NumFiles > 0)
@@ -434,7 +436,7 @@ namespace MMWebConsole
                     continue;
                 }
                
-                if ( childFolder.FolderType == (int)MMConsoleFolderType.FOLDER_DELETED )
+                if ( childFolder.FolderType == (int)MMConsoleFolderType.ftTrash )
                 {
                     sURLParam = FolderURLParam + childFolder.FolderID;
                     showContents = true;
@@ -488,7 +490,7 @@ namespace MMWebConsole
             String           sURLParam   = "";
             String           sID         = "";
             
-            if (parentFolder.FolderType == (int)MMConsoleFolderType.FOLDER_DELETED)
+            if (parentFolder.FolderType == (int)MMConsoleFolderType.ftTrash)
             {            
                 return;
             }
@@ -506,7 +508,7 @@ namespace MMWebConsole
                 sID         = parentFolder.FolderID.ToString() + ";" + ((int)loopCtr).ToString();
                 sURLParam   = URLParam + "dayfolderid=" + sID.ToString() + "&folderid=" + parentFolder.FolderID.ToString();
 
-                SetNodeProps(tmpFolder.StartTime.ToShortDateString(), true, sURLParam, MMConsoleFolderType.FOLDER_GENERIC, nodeToAdd, parentFolder.IconIndex, null, UseGrayFolder( parentFolder ) );
+                SetNodeProps(tmpFolder.StartTime.ToShortDateString(), true, sURLParam, MMConsoleFolderType.ftStandard, nodeToAdd, parentFolder.IconIndex, null, UseGrayFolder( parentFolder ) );
                 parentNode.Nodes.Add(nodeToAdd);
 
                 m_DayFolders.Add(sID, tmpFolder);
@@ -658,7 +660,7 @@ namespace MMWebConsole
             String   sFolderID          = "";
 
 
-            if (parentFolder.FolderType == (int)MMConsoleFolderType.FOLDER_DELETED)
+            if (parentFolder.FolderType == (int)MMConsoleFolderType.ftTrash)
             {            
                 return;
             }
@@ -685,7 +687,7 @@ namespace MMWebConsole
                                 sFolderID.ToString() + "&folderid=" + 
                                 parentFolder.FolderID.ToString();
 
-                SetNodeProps(tmpFolder.StartTime.ToShortDateString(), true, sURLParam, MMConsoleFolderType.FOLDER_GENERIC, childNode, parentFolder.IconIndex, null, UseGrayFolder( parentFolder ) );
+                SetNodeProps(tmpFolder.StartTime.ToShortDateString(), true, sURLParam, MMConsoleFolderType.ftStandard, childNode, parentFolder.IconIndex, null, UseGrayFolder( parentFolder ) );
                 parentNode.Nodes.Add(childNode);
 
                 ide.MoveNext();
@@ -945,7 +947,7 @@ namespace MMWebConsole
             MMConsoleServers servers  = new MMConsoleServers(Session);
 
             if (servers.GetServiceStatus((int)theServer.ServerId, 
-                                            MMServiceEnum.enSender, 
+                                            MMServiceEnum.mmsSender, 
                                             ref bIsRunning))
             {
                 svcStatus.IsRunning        = bIsRunning;
@@ -988,7 +990,7 @@ namespace MMWebConsole
             svcStatus.Category         = "Receiver";
             MMConsoleServers servers   = new MMConsoleServers(Session);
             if (servers.GetServiceStatus((int)theServer.ServerId, 
-                                            MMServiceEnum.enReceiver, 
+                                            MMServiceEnum.mmsReceiver, 
                                             ref bIsRunning))
             {
                 svcStatus.IsRunning        = bIsRunning;
@@ -1037,7 +1039,7 @@ namespace MMWebConsole
             MMConsoleServers servers      = new MMConsoleServers(Session);
 
             if (servers.GetServiceStatus((int)theServer.ServerId, 
-                                            MMServiceEnum.enSender, 
+                                            MMServiceEnum.mmsSender, 
                                             ref bIsRunning))
             {
                 svcStatus.IsRunning        = bIsRunning;

@@ -12,7 +12,7 @@ namespace MMWebConsole.Modules
 	/// User control that loads the search option fields from the supplied search parameters and
 	/// builds the classification list and indented folder tree the markup renders.
 	/// </summary>
-	public class FindMailOptions : System.Web.UI.UserControl
+	public partial class FindMailOptions : System.Web.UI.UserControl
 	{
 		protected static string[] m_months = null;
 		protected int		m_count;
@@ -32,7 +32,7 @@ namespace MMWebConsole.Modules
 
 		public	Hashtable	m_classifications;
 		protected int		m_from;
-		protected ArrayList			m_classificationsToDisplay;
+		protected ArrayList			m_classificationsToDisplay = new ArrayList();
 		protected ConsoleSearchParams m_searchParams;
 		private MMConsoleFolder m_consoleFolder;
 
@@ -52,7 +52,7 @@ namespace MMWebConsole.Modules
 		public int			m_msgSizeMin;
 
 		public int			m_msgSizeMax;
-		protected  ArrayList	m_folderEntries;
+		protected  ArrayList	m_folderEntries = new ArrayList();
 		protected struct FolderEntry
 		{
 			public FolderEntry(string display, int id) { this.display = display; this.id = id; }
@@ -80,13 +80,12 @@ namespace MMWebConsole.Modules
 			m_endMin = m_searchParams.SearchParams.EndTime.Minute;
 			AdjustTimeBoundary(ref m_endHour, m_endMin, ref m_endAm, false);
 
-			// Copy or move and forward-to classifications are left out of the list;
-			// m_classificationsToDisplay must already be created before this runs.
+			// Copy or move and forward-to classifications are left out of the list.
 			if (m_classifications != null)
 			{
 				foreach (MMClassification classification in m_classifications.Values)
 				{
-					if (classification.Type != ActionType.ActionCopyOrMove && classification.Type != ActionType.ActionForwardTo)
+					if (classification.Type != ActionType.atCopyOrMove && classification.Type != ActionType.atForwardTo)
 						m_classificationsToDisplay.Add(classification);
 				}
 			}

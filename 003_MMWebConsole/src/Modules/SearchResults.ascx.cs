@@ -54,7 +54,7 @@ namespace MMWebConsole.Modules
 		public bool InHistory {
 			set {
 						m_inHistory = value;
-						m_getList = m_inHistory ? ShowMailFrom.ShowMailFromHistory : ShowMailFrom.ShowMailFromFind;
+						m_getList = m_inHistory ? ShowMailFrom.smfHistory : ShowMailFrom.smfFind;
 						m_mainFormName = m_inHistory ? "document.frmHistory" : "document.frmFindResults";
 					}
 			}
@@ -237,10 +237,10 @@ namespace MMWebConsole.Modules
 					{
 						switch (delValue)
 						{
-							case MessageDeletedValue.MessageNotDeleted:
+							case MessageDeletedValue.delNormal:
 								alUnDeletedLocal.Add(msgId);
 								break;
-							case MessageDeletedValue.MessageDeletedInArchive:
+							case MessageDeletedValue.delTrash:
 								alUnDeletedArchive.Add(msgId);
 								break;
 						}
@@ -254,12 +254,12 @@ namespace MMWebConsole.Modules
 			// are they removed from the server.
 			if (alUnDeletedLocal.Count == 0)
 			{
-				rdFlag = DelMessageFlag.RemoveFromPMMServer ;
+				rdFlag = DelMessageFlag.dmfDelete ;
 				strSelMailsArray = (string[])alUnDeletedArchive.ToArray(typeof(string));
 			}
 			else
 			{
-				rdFlag = DelMessageFlag.MoveToDeleteFolder;
+				rdFlag = DelMessageFlag.dmfTrash;
 				strSelMailsArray = (string[])alUnDeletedLocal.ToArray(typeof(string));
 			}
 			MessageProps[]	msgPropsArrayDel = null;
@@ -276,7 +276,7 @@ namespace MMWebConsole.Modules
 			bool		bInc = false;
 			MessageProps[]	msgPropsArrayDel = null;
 			string[] strMsgIdArray = MMPage.MakeMailIDArray(mailID);
-			DelMessageFlag rdFlag = DelMessageFlag.RestoreFromPMMServer;
+			DelMessageFlag rdFlag = DelMessageFlag.dmfRestore;
 			page.CreateMessageProps(strMsgIdArray, m_currPage, smf, ref msgPropsArrayDel, ref bInc);
 			mails.DeleteMessages(msgPropsArrayDel, rdFlag);
 			page.AdjustPageIndex(bInc, morePages, ref m_currPage);
