@@ -1,7 +1,8 @@
 // Stand-in for the product's Array Manager server: the servers of the array, their services, sender
 // queues, alerts, statistics, spam-definition status and licence details, served to the console
 // account. Killing a queued message takes it out of the queue (with a notice to its sender in the
-// outbox when asked); processing a domain now resets its retry time; dialling now brings the link up.
+// outbox when asked), also from the Sender thread delivering it; processing a domain now resets its
+// retry time; dialling now brings the link up and retries every queued domain now.
 using System;
 using System.Collections.Generic;
 using LantaLia.RPCClient;
@@ -67,6 +68,15 @@ namespace ArrayManager
 			{
 				Require(KillQueuedMsg);
 				SenderRecord sender = Sender(serverId);
+				SenderThreadRecord thread = sender.Threads.Find(t => t.MessageName == messageName);
+				if (thread != null)
+				{
+					sender.Threads.Remove(thread);
+					if (notify)
+						WriteOutbox("notice", thread.Sender, "Undeliverable: " + messageName,
+							"Your message to " + thread.Recipients + " was removed from the delivery queue by the administrator.");
+					return;
+				}
 				foreach (QueuedDomainRecord domain in sender.Domains)
 				{
 					QueuedMessageRecord msg = domain.Messages.Find(m => m.Name == messageName);
@@ -108,6 +118,7 @@ namespace ArrayManager
 				if (!sender.DialUp)
 					throw new InvalidOperationException("The Sender does not use a dial-up connection");
 				sender.LinkUp = true;
+				sender.Domains.ForEach(d => d.NextRetry = 0);
 			}
 		}
 

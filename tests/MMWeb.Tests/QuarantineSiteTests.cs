@@ -37,7 +37,6 @@ namespace MMWeb.Tests
 		{
 			string target = Regex.Match(m_site.Html, @"__doPostBack\(&#39;([^&]+)&#39;,&#39;&#39;\)""[^>]*>" + Regex.Escape(text) + "</a>").Groups[1].Value;
 			Assert.NotEqual("", target);
-			m_site.Html = Regex.Replace(m_site.Html, "<input type=\"hidden\" name=\"__EVENTTARGET\"[^>]*>", "");
 			string[] all = new string[fields.Length + 2];
 			all[0] = "__EVENTTARGET";
 			all[1] = target;

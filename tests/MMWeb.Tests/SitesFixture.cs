@@ -153,7 +153,8 @@ namespace MMWeb.Tests
 		{
 			StringBuilder body = new StringBuilder();
 			foreach (Match hidden in Regex.Matches(Html, "<input type=\"hidden\" name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-				Append(body, hidden.Groups[1].Value, WebUtility.HtmlDecode(hidden.Groups[2].Value));
+				if (Array.IndexOf(namesAndValues, hidden.Groups[1].Value) % 2 != 0)
+					Append(body, hidden.Groups[1].Value, WebUtility.HtmlDecode(hidden.Groups[2].Value));
 			for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
 				Append(body, namesAndValues[i], namesAndValues[i + 1]);
 			HttpWebRequest request = WebRequest.CreateHttp(Url);
