@@ -916,7 +916,7 @@ namespace MMWebInterface
 		public int IconIndex { get { return m_iconIndex; } }
 
 		///<summary>
-		///Future use - not populated - access rights to the folder
+		///Access rights of the connected account to the folder (FolderRights), set by QuarantineManager.GetAllFolders
 		///</summary> 
 		public ushort Rights { get { return m_rights; } }
 
@@ -927,7 +927,7 @@ namespace MMWebInterface
 		public bool IsReadOnly { get { return m_isReadOnly; } }
 
 		///<summary>
-		///Future use - not populated
+		///Sets the access rights that the Array Manager reports for the connected account
 		///</summary> 
 		public void SetRights( ushort rights )
 		{
