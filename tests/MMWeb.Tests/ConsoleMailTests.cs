@@ -39,13 +39,6 @@ namespace MMWeb.Tests
 			return row.Groups[1].Value;
 		}
 
-		/// <summary>Posts the page back as the Web Forms control with that client id would.</summary>
-		string PostBackFrom(string target, params string[] fields)
-		{
-			m_console.Html = Regex.Replace(m_console.Html, "<input type=\"hidden\" name=\"__EVENT(TARGET|ARGUMENT)\"[^>]*>", "");
-			return m_console.PostBack(new[] { "__EVENTTARGET", target, "__EVENTARGUMENT", "" }.Concat(fields).ToArray());
-		}
-
 		string OutboxMail(string subject)
 		{
 			return Directory.Exists(m_sites.Outbox) ? Directory.GetFiles(m_sites.Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
@@ -64,7 +57,7 @@ namespace MMWeb.Tests
 			m_console.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
 			Assert.Equal(new[] { "You have won!", "Your weekly offers" }, Subjects());
 			string header = Regex.Match(m_console.Html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">Date/Time<").Groups[1].Value;
-			PostBackFrom(header, "hidMode", "0", "hidSortExpression", "", "hidSortAscending", "True");
+			m_console.PostBackFrom(header, "hidMode", "0", "hidSortExpression", "", "hidSortAscending", "True");
 			Assert.Equal(new[] { "Your weekly offers", "You have won!" }, Subjects());
 
 			// The recycle bin lists what was moved there with the folder it came from.
@@ -104,7 +97,7 @@ namespace MMWeb.Tests
 			string index = RowValue("Cheap medicines online");
 			Assert.Contains("<h2>Release Message</h2>", m_console.Get("ReleaseOptions.aspx?MsgID=" + index + "&from=1&FolderID=3"));
 
-			PostBackFrom("__Page", "hidMsgId", index, "hidDelMsg", "False", "processAction", "0");
+			m_console.PostBackFrom("__Page", "hidMsgId", index, "hidDelMsg", "False", "processAction", "0");
 
 			Assert.Equal("/Mails.aspx", m_console.Url.AbsolutePath);
 			Assert.Equal(new[] { "Double your savings" }, Subjects());

@@ -32,13 +32,6 @@ namespace MMWeb.Tests
 			return Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<script.*?</script>|<[^>]+>", " ", RegexOptions.Singleline)), "\\s+", " ");
 		}
 
-		/// <summary>Posts the page back as the Web Forms control with that client id would.</summary>
-		string PostBackFrom(string target, params string[] fields)
-		{
-			m_console.Html = Regex.Replace(m_console.Html, "<input type=\"hidden\" name=\"__EVENT(TARGET|ARGUMENT)\"[^>]*>", "");
-			return m_console.PostBack(new[] { "__EVENTTARGET", target, "__EVENTARGUMENT", "" }.Concat(fields).ToArray());
-		}
-
 		string OutboxMail(string subject)
 		{
 			return Directory.Exists(m_sites.Outbox) ? Directory.GetFiles(m_sites.Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
@@ -72,7 +65,7 @@ namespace MMWeb.Tests
 			Assert.Equal(new[] { "MAIL01 Controller", "MAIL02 Sender", "MAIL01 Receiver", "MAIL02 Sender" }, ServersAndServices());
 			Assert.Contains("The DNS server could not be reached.", m_console.Html);
 
-			PostBackFrom("dgAlerts$ctl00$ctl01", "hidSortExpression", "Time", "hidSortAscending", "False");
+			m_console.PostBackFrom("dgAlerts$ctl00$ctl01", "hidSortExpression", "Time", "hidSortAscending", "False");
 			Assert.Equal(new[] { "MAIL01", "MAIL01", "MAIL02", "MAIL02" }, ServersAndServices().Select(s => s.Split(' ')[0]));
 		}
 

@@ -37,11 +37,7 @@ namespace MMWeb.Tests
 		{
 			string target = Regex.Match(m_site.Html, @"__doPostBack\(&#39;([^&]+)&#39;,&#39;&#39;\)""[^>]*>" + Regex.Escape(text) + "</a>").Groups[1].Value;
 			Assert.NotEqual("", target);
-			string[] all = new string[fields.Length + 2];
-			all[0] = "__EVENTTARGET";
-			all[1] = target;
-			fields.CopyTo(all, 2);
-			return m_site.PostBack(all);
+			return m_site.PostBackFrom(target, fields);
 		}
 
 		/// <summary>The check box of the blocked-mail row with that subject.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -161,6 +162,12 @@ namespace MMWeb.Tests
 			request.Method = "POST";
 			request.ContentType = "application/x-www-form-urlencoded";
 			return Send(request, Encoding.UTF8.GetBytes(body.ToString()));
+		}
+
+		/// <summary>Posts the page back as the Web Forms control with that client id would.</summary>
+		public string PostBackFrom(string target, params string[] fields)
+		{
+			return PostBack(new[] { "__EVENTTARGET", target, "__EVENTARGUMENT", "" }.Concat(fields).ToArray());
 		}
 
 		static void Append(StringBuilder body, string name, string value)
