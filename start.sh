@@ -107,7 +107,9 @@ $(case_rewrites "$2")
 			fastcgi_param PATH_INFO "";
 			fastcgi_param REQUEST_URI \$uri\$is_args\$args;
 			fastcgi_param DOCUMENT_ROOT \$document_root;
-			fastcgi_param SERVER_PROTOCOL \$server_protocol;
+			# HTTP/1.0 towards the FastCGI server: a page that flushes early is not chunk-encoded
+			# twice (nginx frames the response to the browser itself).
+			fastcgi_param SERVER_PROTOCOL HTTP/1.0;
 			fastcgi_param REMOTE_ADDR \$remote_addr;
 			fastcgi_param REMOTE_PORT \$remote_port;
 			fastcgi_param SERVER_ADDR \$server_addr;

@@ -64,9 +64,11 @@
 		<input type="button" class="ActionBtn" value="Delete" onclick="DoAction(1, 'Delete the selected messages permanently?')">
 		<input type="button" class="ActionBtn" value="Empty Recycle Bin" onclick="DoAction(8, 'Delete every message in the recycle bin permanently?')">
 <% } else { %>
+<% if (AccessCheck(m_folderId, FolderRights.frRelease)) { %>
 		<input type="button" class="ActionBtn" value="Release" onclick="OpenSelected('ReleaseOptions.aspx')">
+<% } if (AccessCheck(m_folderId, FolderRights.frForwardMsg)) { %>
 		<input type="button" class="ActionBtn" value="Forward" onclick="OpenSelected('ForwardMail.aspx')">
-<% if (!m_folderIsReadOnly) { %>
+<% } if (AccessCheck(m_folderId, FolderRights.frDelete) && !m_folderIsReadOnly) { %>
 		<input type="button" class="ActionBtn" value="Delete" onclick="DoAction(1, 'Move the selected messages to the recycle bin?')">
 <% } %>
 <% } %>

@@ -16,7 +16,7 @@
 <asp:TextBox id="addressTextBox" runat="server" Columns="35" />
 <asp:Button id="addButton" runat="server" Text="Add" />
 <asp:Label id="exampleLabel" runat="server">(someone@example.com)</asp:Label>
-<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" EnableClientScript="false" Display="Dynamic" /></p>
+<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" Display="Dynamic" /></p>
 <p><asp:ListBox id="emailListBox" runat="server" SelectionMode="Multiple" Rows="8" Width="300" /></p>
 <p><asp:Button id="removeButton" runat="server" Text="Remove" /></p>
 <mm:FooterMenu id="footerMenu" runat="server" Pageid="alternate" />

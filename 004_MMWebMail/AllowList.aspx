@@ -19,7 +19,7 @@
 <p><asp:Label id="messageLabel" runat="server">Address or domain (*@example.com):</asp:Label>
 <asp:TextBox id="addressTextBox" runat="server" Columns="35" />
 <asp:Button id="addNever" runat="server" Text="Add" />
-<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" EnableClientScript="false" Display="Dynamic" /></p>
+<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" Display="Dynamic" /></p>
 <p><asp:ListBox id="neverBlockList" runat="server" SelectionMode="Multiple" Rows="8" Width="300" /></p>
 <p><asp:Button id="editNever" runat="server" Text="Edit" />
 <asp:Button id="removeNever" runat="server" Text="Remove" /></p>

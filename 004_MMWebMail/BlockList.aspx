@@ -19,7 +19,7 @@
 <asp:TextBox id="addressTextBox" runat="server" Columns="35" />
 <asp:Button id="addAlways" runat="server" Text="Add" />
 <asp:Label id="exampleLabel" runat="server">(for example someone@example.com or *@example.com)</asp:Label>
-<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" EnableClientScript="false" Display="Dynamic" /></p>
+<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" Display="Dynamic" /></p>
 <p><asp:ListBox id="alwaysBlockList" runat="server" SelectionMode="Multiple" Rows="8" Width="300" /></p>
 <p><asp:Button id="alwaysEdit" runat="server" Text="Edit" />
 <asp:Button id="removeAlways" runat="server" Text="Remove" /></p>

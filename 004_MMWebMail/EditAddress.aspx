@@ -8,7 +8,7 @@
 <p><asp:Label id="messageLabel" runat="server" />
 <asp:TextBox id="addressTextBox" runat="server" Columns="35" />
 <asp:Button id="submitButton" runat="server" Text="OK" />
-<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" EnableClientScript="false" Display="Dynamic" /></p>
+<asp:RegularExpressionValidator id="emailValidate" runat="server" ControlToValidate="addressTextBox" Display="Dynamic" /></p>
 </form>
 </body>
 </html>

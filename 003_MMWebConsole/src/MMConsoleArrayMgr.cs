@@ -39,9 +39,9 @@ namespace MMWebConsole
 
 			MMWebConsoleSession sessObj = new MMWebConsoleSession(m_session);
 
-			// Only Windows auth mode sends the signed-in user's stored credentials; other modes
-			// connect with empty user, domain and password.
-			if(System.Convert.ToInt16(appSettings.Get("authMode")) == (int)MMWCAuthenticationModes.amWindows)
+			// Forms auth mode sends the credentials the login stored; Windows auth mode connects with
+			// empty user, domain and password, as the user IIS signed in.
+			if(System.Convert.ToInt16(appSettings.Get("authMode")) != (int)MMWCAuthenticationModes.amWindows)
 			{
 				m_arrayMgrUser = sessObj.GetFromSession(SessionVariables.svNTUsername) as string;
 				m_arrayMgrDomain = sessObj.GetFromSession(SessionVariables.svNTDomain) as string;

@@ -457,7 +457,7 @@ namespace MMWebMail
         public String GetMessageBody( EmailData emailmessage ) {
             ConnectQuarantineManager();
             MessageProps    messageProps = new MessageProps();
-            MMWebInterface.MessageDetails  messageDetail = new MMWebInterface.MessageDetails();
+            MessageDetails  messageDetail = new MessageDetails();
             
 			messageProps.MessageName	= emailmessage.messageName;
 			messageProps.Edition		= emailmessage.edition;

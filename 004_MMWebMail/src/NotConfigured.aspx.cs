@@ -16,6 +16,17 @@ namespace MMWebMail
 		{
 		}
 
+		/// <summary>
+		/// Sends this page and lets nothing after it into the response: under Mono the Server.Transfer
+		/// that brings a page here does not always end the request.
+		/// </summary>
+		override protected void OnUnload(EventArgs e)
+		{
+			base.OnUnload(e);
+			Response.Flush();
+			Response.SuppressContent = true;
+		}
+
 		#region Web Form Designer generated code
 		override protected void OnInit(EventArgs e)
 		{

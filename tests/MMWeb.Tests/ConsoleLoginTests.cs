@@ -5,10 +5,12 @@ namespace MMWeb.Tests
 	/// <summary>Logging in to the admin console over HTTP (003_MMWebConsole behind ./start.sh).</summary>
 	public class ConsoleLoginTests : IClassFixture<SitesFixture>
 	{
+		readonly SitesFixture m_sites;
 		readonly SiteSession m_browser;
 
 		public ConsoleLoginTests(SitesFixture sites)
 		{
+			m_sites = sites;
 			m_browser = new SiteSession(sites.ConsoleUrl);
 			m_browser.Get("");
 		}
@@ -44,6 +46,26 @@ namespace MMWeb.Tests
 			foreach (string folder in new[] { "Content Security", "Virus", "Attachments", "Spam", "Parked", "Recycle Bin" })
 				Assert.Contains("> " + folder + "</a>", tree);
 			Assert.Contains("href=\"FolderContents.aspx?folderid=3\" target=\"frmMails\"", tree);
+		}
+
+		[Fact]
+		public void EachPageActsWithTheRightsOfTheSignedInAccount()
+		{
+			// ARRAY\reader may connect and read the Spam folder, nothing more; ARRAY\admin may do all.
+			foreach (string[] account in new[] { new[] { "ARRAY\\admin", "admin123" }, new[] { "ARRAY\\reader", "reader123" } })
+			{
+				bool admin = account[0] == "ARRAY\\admin";
+				SiteSession browser = new SiteSession(m_sites.ConsoleUrl);
+				browser.Get("");
+				browser.PostBack("txtUsername", account[0], "txtPwd", account[1]);
+				string tree = browser.Get("tree.aspx");
+				foreach (string node in new[] { "> Servers</a>", "> Alert History</a>", "MMToday.aspx" })
+					Assert.Equal(admin, tree.Contains(node));
+				string mails = browser.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
+				Assert.Contains(">You have won!</a>", mails);
+				foreach (string button in new[] { "Release", "Forward", "Delete" })
+					Assert.Equal(admin, mails.Contains("value=\"" + button + "\""));
+			}
 		}
 	}
 }

@@ -38,6 +38,14 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
+		public void FaultShowsTheErrorPageWithItsMessage()
+		{
+			string html = m_console.Get("Server.aspx?ServerId=1&ServiceId=9");
+
+			Assert.Contains("id=\"errMsg\">Badly formed request to Server.aspx<", html);
+		}
+
+		[Fact]
 		public void TodayShowsServersStatisticsAndLicenceAndHidesSections()
 		{
 			string today = Text(m_console.Get("MMToday.aspx"));

@@ -165,15 +165,25 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void DeletedMessageOfTheDelegatingAccountLeavesTheList()
+		public void DeletedMessageOfTheDelegatingAccountLeavesTheListAndARefreshDeletesNothingMore()
 		{
 			SignInAsAlice();
 			m_site.Get("blocked.aspx");
 			m_site.PostBack("addressDropDownList", "bob@example.com");
-			Click("Delete", RowCheckBox("Double your savings"), "on");
+			string form = m_site.Html;
+			Uri page = m_site.Url;
+			string row = RowCheckBox("Double your savings");
+			Click("Delete", row, "on");
+			string[] left = Subjects();
 
-			Assert.DoesNotContain("Double your savings", Subjects());
+			Assert.DoesNotContain("Double your savings", left);
 			Assert.Null(Sent("bob@example.com", "Double your savings"));
+
+			// A browser's refresh posts the same form again.
+			m_site.Html = form;
+			m_site.Url = page;
+			Click("Delete", row, "on");
+			Assert.Equal(left, Subjects());
 		}
 
 		[Fact]

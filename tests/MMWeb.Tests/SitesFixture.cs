@@ -24,7 +24,12 @@ namespace MMWeb.Tests
 		readonly string m_work;
 		readonly Dictionary<string, string> m_env = new Dictionary<string, string>();
 
-		public SitesFixture()
+		public SitesFixture() : this("1")
+		{
+		}
+
+		/// <summary>isConfigured: the value the copies' Web.config get for it.</summary>
+		protected SitesFixture(string isConfigured)
 		{
 			string root = ArrayManagerFixture.RepoRoot;
 			m_work = Path.Combine(Path.GetTempPath(), "sitestest-" + Guid.NewGuid().ToString("N"));
@@ -39,8 +44,8 @@ namespace MMWeb.Tests
 			m_env["ARRAY_MANAGER_PORT"] = arrayManagerPort.ToString();
 			m_env["CONSOLE_PORT"] = consolePort.ToString();
 			m_env["MAIL_PORT"] = mailPort.ToString();
-			m_env["CONSOLE_SITE"] = CopySite(Path.Combine(root, "003_MMWebConsole"), arrayManagerPort);
-			m_env["MAIL_SITE"] = CopySite(Path.Combine(root, "004_MMWebMail"), arrayManagerPort);
+			m_env["CONSOLE_SITE"] = CopySite(Path.Combine(root, "003_MMWebConsole"), arrayManagerPort, isConfigured);
+			m_env["MAIL_SITE"] = CopySite(Path.Combine(root, "004_MMWebMail"), arrayManagerPort, isConfigured);
 			Outbox = Path.Combine(m_env["RUN_DIR"], "outbox");
 			ConsoleUrl = "http://127.0.0.1:" + consolePort + "/";
 			MailUrl = "http://127.0.0.1:" + mailPort + "/";
@@ -49,7 +54,7 @@ namespace MMWeb.Tests
 		}
 
 		/// <summary>The site folder without its sources, its Array Manager port set to the stand-in's.</summary>
-		string CopySite(string site, int arrayManagerPort)
+		string CopySite(string site, int arrayManagerPort, string isConfigured)
 		{
 			string copy = Path.Combine(m_work, Path.GetFileName(site));
 			CopyDirectory(site, copy);
@@ -61,6 +66,7 @@ namespace MMWeb.Tests
 				XmlElement port = (XmlElement)doc.SelectSingleNode("configuration/appSettings/add[@key='arrayMgrPort']");
 				if (port != null)
 					port.SetAttribute("value", arrayManagerPort.ToString());
+				((XmlElement)doc.SelectSingleNode("configuration/appSettings/add[@key='isConfigured']")).SetAttribute("value", isConfigured);
 				doc.Save(config);
 			}
 			return copy;
