@@ -1,7 +1,7 @@
 // Stand-in for the product's Array Manager server (the service that commands the mail servers of an
 // array). It keeps the array's state in memory, loaded at start from a data file, and serves it to the
 // stand-in RPC client (stubs/RPCClient) over .NET Remoting on TCP, on loopback only.
-// Usage: ArrayManager.exe <data file> [--port N] [--host 127.0.0.1] [--outbox DIR]
+// Usage: ArrayManager.exe <data file> [--port N] [--outbox DIR]
 using System;
 using System.Collections;
 using System.IO;
@@ -21,15 +21,14 @@ namespace ArrayManager
 		{
 			if (args.Length < 1)
 			{
-				Console.Error.WriteLine("usage: ArrayManager.exe <data file> [--port N] [--host ADDR] [--outbox DIR]");
+				Console.Error.WriteLine("usage: ArrayManager.exe <data file> [--port N] [--outbox DIR]");
 				return 2;
 			}
-			string host = "127.0.0.1", outbox = null;
+			string outbox = null;
 			int port = ArrayManagerNames.DefaultPort;
 			for (int i = 1; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
-				else if (args[i] == "--host") host = args[i + 1];
 				else if (args[i] == "--outbox") outbox = args[i + 1];
 			}
 			ArrayState state = Load(args[0]);
@@ -39,8 +38,8 @@ namespace ArrayManager
 				state.Outbox = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[0])), state.Outbox);
 			Directory.CreateDirectory(state.Outbox);
 
-			Start(state, host, port);
-			Console.WriteLine("Array Manager stand-in listening on tcp://{0}:{1}/{2}", host, port, ArrayManagerNames.ObjectUri);
+			Start(state, port);
+			Console.WriteLine("Array Manager stand-in listening on tcp://127.0.0.1:{0}/{1}", port, ArrayManagerNames.ObjectUri);
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
 		}
@@ -51,11 +50,11 @@ namespace ArrayManager
 				return (ArrayState)new XmlSerializer(typeof(ArrayState)).Deserialize(stream);
 		}
 
-		public static void Start(ArrayState state, string host, int port)
+		public static void Start(ArrayState state, int port)
 		{
 			IDictionary props = new Hashtable();
 			props["port"] = port;
-			props["bindTo"] = host;
+			props["bindTo"] = "127.0.0.1";
 			props["name"] = "ArrayManager";
 			BinaryServerFormatterSinkProvider sink = new BinaryServerFormatterSinkProvider();
 			sink.TypeFilterLevel = TypeFilterLevel.Full;

@@ -104,10 +104,11 @@ namespace ArrayManager
 			return c != 0 ? c : a.BlockNumber.CompareTo(b.BlockNumber);
 		}
 
-		/// <summary>A copy to send, with its time, size, folder and classification names filled in.</summary>
+		/// <summary>A copy to send, with its body's text, time, size, folder and classification names filled in.</summary>
 		QuarantinedMessage Copy(QuarantinedMessage m)
 		{
 			QuarantinedMessage c = m.Copy();
+			c.Body = Text(m);
 			c.Logged = Logged(m);
 			c.Size = 0;
 			foreach (Component part in Components(m))
@@ -127,12 +128,23 @@ namespace ArrayManager
 			return m;
 		}
 
-		QuarantinedMessage Quarantined(string name)
+		/// <summary>The message that the whole key names (its recipient, when given, among the message's);
+		/// with quarantined set, only while it is in the quarantine.</summary>
+		QuarantinedMessage FindMessage(MessageRef key, bool quarantined)
 		{
-			QuarantinedMessage m = FindMessage(name);
-			if (!string.IsNullOrEmpty(m.History))
-				throw new InvalidOperationException("The message " + name + " is no longer in quarantine.");
+			QuarantinedMessage m = m_state.Messages.Find(x => x.Name == key.Name && x.Edition == key.Edition
+				&& x.BlockNumber == key.BlockNumber && x.ServerId == key.ServerId && x.FolderId == key.FolderId && Logged(x) == key.TimeLogged
+				&& (string.IsNullOrEmpty(key.Recipient) || RecipientList(x).Exists(r => SameAddress(r, key.Recipient))));
+			if (m == null || (quarantined && !string.IsNullOrEmpty(m.History)))
+				throw new InvalidOperationException("The message " + key.Name + " is no longer in quarantine.");
 			return m;
+		}
+
+		/// <summary>Takes the message out of the quarantine: only the mail history keeps it, with why.</summary>
+		static void Leave(QuarantinedMessage m, int deletedValue, string why)
+		{
+			m.Deleted = deletedValue;
+			m.History = why;
 		}
 
 		string Who(string by)
@@ -182,6 +194,23 @@ namespace ArrayManager
 			return Encoding.UTF8.GetBytes(a.Content);
 		}
 
+		static bool IsHtml(QuarantinedMessage m)
+		{
+			return m.Body.TrimStart().StartsWith("<");
+		}
+
+		/// <summary>The body's text: an HTML body without scripts, styles and markup, a line for each block.</summary>
+		static string Text(QuarantinedMessage m)
+		{
+			if (!IsHtml(m))
+				return m.Body;
+			RegexOptions o = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+			string s = Regex.Replace(m.Body, @"<(script|style)\b.*?</\1\s*>", "", o);
+			s = Regex.Replace(s, @"<(br|/?(p|div|h\d|li|tr|table))\b[^>]*>", "\n", o);
+			s = Regex.Replace(Regex.Replace(s, "<[^>]*>", ""), @"[ \t]*\n\s*", "\n");
+			return WebUtility.HtmlDecode(s).Trim();
+		}
+
 		/// <summary>Header, body and attachments (a message in the history has none).</summary>
 		List<Component> Components(QuarantinedMessage m)
 		{
@@ -189,7 +218,7 @@ namespace ArrayManager
 			if (!string.IsNullOrEmpty(m.History))
 				return list;
 			list.Add(NewComponent(m, "Message header", "MHDR", "MHDR", "text/plain"));
-			list.Add(NewComponent(m, "Message body", "MBODY", "MBODY", m.Body.TrimStart().StartsWith("<") ? "text/html" : "text/plain"));
+			list.Add(NewComponent(m, "Message body", "MBODY", "MBODY", IsHtml(m) ? "text/html" : "text/plain"));
 			foreach (Attachment a in m.Attachments)
 				list.Add(NewComponent(m, a.Name, a.Name, a.Type, a.MimeType));
 			return list;
@@ -322,11 +351,11 @@ namespace ArrayManager
 			}
 		}
 
-		public MessageDetail GetMessageDetail(string messageName)
+		public MessageDetail GetMessageDetail(MessageRef key)
 		{
 			lock (m_state)
 			{
-				QuarantinedMessage m = FindMessage(messageName);
+				QuarantinedMessage m = FindMessage(key, false);
 				MessageDetail d = new MessageDetail();
 				d.Message = Copy(m);
 				Folder f = FindFolder(m.FolderId);
@@ -425,7 +454,7 @@ namespace ArrayManager
 			{
 				foreach (MessageRef key in messages)
 				{
-					QuarantinedMessage m = Quarantined(key.Name);
+					QuarantinedMessage m = FindMessage(key, true);
 					if (flag == Restore)
 					{
 						if (m.Deleted == InRecycleBin)
@@ -436,10 +465,7 @@ namespace ArrayManager
 					else if (flag == MoveToRecycleBin)
 						m.Deleted = InRecycleBin;
 					else
-					{
-						m.Deleted = deletedValue;
-						m.History = "Deleted by " + Who(deletedBy);
-					}
+						Leave(m, deletedValue, "Deleted by " + Who(deletedBy));
 				}
 			}
 		}
@@ -456,7 +482,7 @@ namespace ArrayManager
 				bool send = (flags & (Output | Continue)) != 0;
 				foreach (MessageRef key in messages)
 				{
-					QuarantinedMessage m = Quarantined(key.Name);
+					QuarantinedMessage m = FindMessage(key, true);
 					if (!send && (flags & DeleteAfter) == 0)
 						continue;
 					string one = OneOf(m, key.Recipient);
@@ -465,7 +491,7 @@ namespace ArrayManager
 					if (one != null)
 						RemoveRecipient(m, one);
 					else
-						m.History = (send ? "Released by " : "Deleted by ") + Who(releasedBy);
+						Leave(m, DeletedByConsole, (send ? "Released by " : "Deleted by ") + Who(releasedBy));
 				}
 			}
 		}
@@ -478,10 +504,10 @@ namespace ArrayManager
 					throw new ArgumentException("No recipients to forward the message to.");
 				foreach (MessageRef key in messages)
 				{
-					QuarantinedMessage m = Quarantined(key.Name);
+					QuarantinedMessage m = FindMessage(key, true);
 					WriteOutbox("forward", recipients, "FW: " + m.Subject, MailText(m));
 					if (deleteAfter)
-						m.History = "Forwarded to " + recipients + " and deleted by " + Who(null);
+						Leave(m, DeletedByConsole, "Forwarded to " + recipients + " and deleted by " + Who(null));
 				}
 			}
 		}
@@ -493,10 +519,7 @@ namespace ArrayManager
 				foreach (QuarantinedMessage m in m_state.Messages)
 				{
 					if (Listed(m, RecycleBin))
-					{
-						m.Deleted = DeletedByConsole;
-						m.History = "Deleted from the recycle bin by " + Who(null);
-					}
+						Leave(m, DeletedByConsole, "Deleted from the recycle bin by " + Who(null));
 				}
 			}
 		}

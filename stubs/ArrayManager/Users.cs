@@ -50,8 +50,10 @@ namespace ArrayManager
 			lock (m_state)
 			{
 				EndUser u = FindEndUser(email);
-				if (u == null || u.Password != password)
-					throw new UnauthorizedAccessException("Login failed: unknown address or wrong password.");
+				if (u == null)
+					throw new UnauthorizedAccessException("User does not exist.");
+				if (u.Password != password)
+					throw new UnauthorizedAccessException("Incorrect password.");
 			}
 		}
 

@@ -21,7 +21,8 @@ namespace LantaLia.RPCClient
 		MessagePage GetFiles(int folderId, long start, long end, int pageSize, long blockNumber, bool forwards);
 		/// <summary>The folder's messages to one recipient, newest first.</summary>
 		List<QuarantinedMessage> GetMailsInFolder(int folderId, string user, int max);
-		MessageDetail GetMessageDetail(string messageName);
+		/// <summary>The message that the whole key names, quarantined or in the history.</summary>
+		MessageDetail GetMessageDetail(MessageRef key);
 		/// <summary>Up to count bytes from offset of a component ("LOG" is the message's log).</summary>
 		byte[] GetComponentData(string messageName, string path, uint offset, uint count);
 		/// <summary>A safe HTML rendering of text (MailDataType: 0 text, 1 HTML, 2 RTF).</summary>
@@ -169,11 +170,13 @@ namespace LantaLia.RPCClient
 		public int Size;
 	}
 
-	/// <summary>The key of one message an action applies to; a Recipient narrows it to that recipient.</summary>
+	/// <summary>The whole key of one message, as 001 writes it; a Recipient narrows an action to that recipient.</summary>
 	[Serializable]
 	public class MessageRef
 	{
-		public string Name, Recipient;
+		public string Name, Edition, Recipient;
+		public long BlockNumber, TimeLogged;
+		public int ServerId, FolderId;
 	}
 
 	/// <summary>A message search (from SearchParams); 0 or empty means any.</summary>
@@ -277,9 +280,9 @@ namespace LantaLia.RPCClient
 
 		public bool GetMessageDetail(MessageKeyItem* key, global::MessageDetails* details, ATL.CStringW* err)
 		{
-			string name = NativeHelpers.Read(key->m_messageName);
+			MessageRef r = Ref(key);
 			MessageDetail d = null;
-			if (!m_binding.Call(err, s => d = s.GetMessageDetail(name)))
+			if (!m_binding.Call(err, s => d = s.GetMessageDetail(r)))
 				return false;
 			QuarantinedMessage m = d.Message;
 			details->m_from = NativeHelpers.AllocString(m.Sender);
@@ -413,17 +416,25 @@ namespace LantaLia.RPCClient
 			return m_binding.Call(err, s => s.RegisterSSM(url));
 		}
 
+		static MessageRef Ref(MessageKeyItem* k)
+		{
+			MessageRef r = new MessageRef();
+			r.Name = NativeHelpers.Read(k->m_messageName);
+			r.Edition = NativeHelpers.Read(k->m_edition);
+			r.Recipient = NativeHelpers.Read(k->m_recipient);
+			r.BlockNumber = k->m_blockNumber;
+			r.TimeLogged = k->m_timeLogged;
+			r.ServerId = k->m_serverId;
+			r.FolderId = k->m_folderId;
+			return r;
+		}
+
 		static List<MessageRef> Refs(bp* keys)
 		{
 			List<MessageRef> refs = new List<MessageRef>();
 			MessageKeyItem* k = (MessageKeyItem*)keys->m_p;
 			for (int i = 0; i < keys->m_nSize; i++)
-			{
-				MessageRef r = new MessageRef();
-				r.Name = NativeHelpers.Read(k[i].m_messageName);
-				r.Recipient = NativeHelpers.Read(k[i].m_recipient);
-				refs.Add(r);
-			}
+				refs.Add(Ref(&k[i]));
 			return refs;
 		}
 

@@ -70,7 +70,7 @@ namespace MMWeb.Tests
 			m_console.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
 			string mail = m_console.Get("ShowMail.aspx?MsgID=0&ShowFrom=1");
 			Assert.Contains("id=\"msgSubject\">You have won!<", mail);
-			Assert.Contains("Rule &quot;Block spam&quot;: SpamCensor score 97", mail);
+			Assert.Contains("Rule &quot;Block spam&quot;: spam score 97", mail);
 
 			mail = m_console.PostBack("hidShowMailMode", "5", "hidMsgID", "0");
 			Assert.Contains("id=\"msgSubject\">Your weekly offers<", mail);

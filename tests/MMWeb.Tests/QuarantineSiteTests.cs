@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -77,11 +78,12 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordIsRefusedWithTheMessageAndTheRightOneReachesTheMainMenu()
+		public void UnknownAddressAndWrongPasswordAreRefusedWithTheirTextsAndTheRightOneReachesTheMainMenu()
 		{
+			Assert.Contains("id=\"errorTextHidden\" type=\"hidden\" value=\"Log In Error - User does not exist.\"", SignIn(m_site, "nobody@example.com", "alice123"));
 			string refused = SignIn(m_site, "alice@example.com", "wrong");
 			Assert.EndsWith("/Default.aspx", m_site.Url.AbsolutePath);
-			Assert.Matches("id=\"errorTextHidden\" type=\"hidden\" value=\"Login failed[^\"]+\"", refused);
+			Assert.Contains("id=\"errorTextHidden\" type=\"hidden\" value=\"Log In Error - Incorrect password.\"", refused);
 
 			string menu = SignInAsAlice();
 			Assert.EndsWith("/MainMenu.aspx", m_site.Url.AbsolutePath);
@@ -296,10 +298,20 @@ namespace MMWeb.Tests
 			return "release.aspx?sid=1&mn=" + messageName + "&code=" + Uri.EscapeDataString(code);
 		}
 
+		/// <summary>The key of a release link for the recipient's listed Spam message of that name.</summary>
+		string Key(string recipient, string messageName)
+		{
+			MMWebInterface.QuarantineManager q = new MMWebInterface.QuarantineManager();
+			Assert.True(q.Connect("127.0.0.1", m_sites.ArrayManagerPort, "ssmsite", "ARRAY", "ssm123"));
+			MMWebInterface.Message m = Array.Find(q.GetMailsInFolder(3, recipient, 100), x => x.MessageName == messageName);
+			return "bn=" + m.BlockNumber + "&fid=" + m.FolderId + "&tl=" + m.TimeLogged.ToUniversalTime().ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)
+				+ "&r=" + recipient + "&e=" + m.Edition;
+		}
+
 		[Fact]
 		public void ReleaseLinkReleasesTheMessage()
 		{
-			string key = "bn=1002&fid=3&tl=12/10/2026 08:40:00&r=bob@example.com&e=";
+			string key = Key("bob@example.com", "B5C1D202.0001");
 			Assert.Contains("The message has been released.", m_site.Get(ReleaseLink("B5C1D202.0001", key)));
 			Assert.NotNull(Sent("bob@example.com", "Your weekly offers"));
 		}
@@ -307,7 +319,7 @@ namespace MMWeb.Tests
 		[Fact]
 		public void ReleaseLinkWithAWrongCodeShowsAnError()
 		{
-			string key = "bn=1007&fid=3&tl=12/13/2026 00:10:00&r=alice@example.com&e=";
+			string key = Key("alice@example.com", "B5C1D207.0001");
 			m_site.Get(ReleaseLink("B5C1D201.0001", key).Replace("B5C1D201.0001", "B5C1D207.0001"));
 			Assert.EndsWith("/Error.aspx", m_site.Url.AbsolutePath);
 			Assert.Null(Sent("alice@example.com", "Last-minute holiday deals"));

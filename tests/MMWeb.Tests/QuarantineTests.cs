@@ -184,6 +184,27 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
+		public void ActsOnlyOnTheMessageTheWholeKeyNames()
+		{
+			QuarantineManager q = Admin();
+			Message m = Find(q, Virus, "B5C1D20A.0001");
+			Action<MessageProps>[] spoilers = { p => p.BlockNumber++, p => p.FolderID = Spam, p => p.TimeLogged = p.TimeLogged.AddSeconds(1),
+				p => p.ServerID = 2, p => p.Edition = "X", p => p.Recipient = "mallory@example.com" };
+			foreach (Action<MessageProps> spoil in spoilers)
+			{
+				MessageProps[] wrong = Props(m, null);
+				spoil(wrong[0]);
+				Assert.False(q.GetMessageDetail(wrong[0], new MessageDetails()));
+				Assert.False(q.DeleteMessage(null, wrong, DelMessageFlag.dmfDelete, MessageDeletedValue.delConsole));
+				Assert.Contains("no longer in quarantine", q.ErrorMsg);
+			}
+			Assert.NotNull(Find(q, Virus, "B5C1D20A.0001"));
+
+			Assert.True(q.DeleteMessage(null, Props(m, null), DelMessageFlag.dmfDelete, MessageDeletedValue.delConsole));
+			Assert.Null(Find(q, Virus, "B5C1D20A.0001"));
+		}
+
+		[Fact]
 		public void ReleasesToTheOutboxForAllOrOneRecipient()
 		{
 			QuarantineManager q = Admin();

@@ -21,6 +21,7 @@ namespace MMWeb.Tests
 		public readonly string ConsoleUrl;
 		public readonly string MailUrl;
 		public readonly string Outbox;
+		public readonly ushort ArrayManagerPort;
 		readonly string m_work;
 		readonly Dictionary<string, string> m_env = new Dictionary<string, string>();
 
@@ -37,6 +38,7 @@ namespace MMWeb.Tests
 			string data = Path.Combine(m_work, "sample.xml");
 			File.Copy(Path.Combine(root, "stubs", "ArrayManager", "sample.xml"), data);
 			int arrayManagerPort = FreePort();
+			ArrayManagerPort = (ushort)arrayManagerPort;
 			int consolePort = FreePort();
 			int mailPort = FreePort();
 			m_env["RUN_DIR"] = Path.Combine(m_work, "run");
