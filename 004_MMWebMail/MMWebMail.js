@@ -64,9 +64,12 @@ function OnRemove()
 	return confirm("Remove the selected items?");
 }
 
-// An address already on the other list (the page's blocklist or allowlist array) is added only if confirmed.
+// An address the page's validator refuses is not posted; one already on the other list (the page's
+// blocklist or allowlist array) is added only if confirmed.
 function OnAdd()
 {
+	if (typeof(Page_ClientValidate) == "function" && !Page_ClientValidate())
+		return false;
 	var address = document.getElementById("addressTextBox").value.toLowerCase();
 	var other = typeof(blocklist) != "undefined" ? blocklist : allowlist;
 	var name = typeof(blocklist) != "undefined" ? "Blocked Senders" : "Safe Senders";

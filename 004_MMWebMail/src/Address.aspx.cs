@@ -66,7 +66,7 @@ namespace MMWebMail
 				MMPage.SetLogoutLink(logoutHyperlink);
 				LoadEmailListBox();
 				removeButton.Attributes["OnClick"] = "return OnRemove();";
-				addButton.Attributes["OnClick"] = "return window.confirm('Before adding this address, MailMarshal will send an email to this new address for confirmation.');";
+				addButton.Attributes["OnClick"] = "if (!window.confirm('Before adding this address, MailMarshal will send an email to this new address for confirmation.')) return false;";
 			}
 
 			AddressAction action = AddressAction.ChooseAction("2");

@@ -37,7 +37,7 @@ namespace MMWebMail
 				this.emailValidate.Text=aa.ValidationMessage();
 				if(aa.RequiresEmailMessage())
 				{
-					this.submitButton.Attributes["OnClick"]="return window.confirm('Before adding this address, MailMarshal will send an email to this new address for confirmation.');";
+					this.submitButton.Attributes["OnClick"]="if (!window.confirm('Before adding this address, MailMarshal will send an email to this new address for confirmation.')) return false;";
 				}
 				CheckIfEditing();
 			}
