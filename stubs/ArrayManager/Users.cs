@@ -70,7 +70,8 @@ namespace ArrayManager
 				}
 				u.Password = RandomText(8);
 				WriteOutbox("password", u.Email, "Your spam quarantine password",
-					"Your password for the spam quarantine site has been set.\r\n\r\nLogin: " + u.Email + "\r\nPassword: " + u.Password + "\r\n");
+					"Your password for the spam quarantine site has been set.\r\n\r\nLogin: " + u.Email + "\r\nPassword: " + u.Password + "\r\n"
+					+ (m_state.SiteURL == null ? "" : "\r\nSign in at " + m_state.SiteURL + "\r\n"));
 			}
 		}
 

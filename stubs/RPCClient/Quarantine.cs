@@ -45,7 +45,7 @@ namespace LantaLia.RPCClient
 		[XmlArray("Folders"), XmlArrayItem("Folder")] public List<Folder> Folders = new List<Folder>();
 		[XmlArray("Messages"), XmlArrayItem("Message")] public List<QuarantinedMessage> Messages = new List<QuarantinedMessage>();
 		[XmlArray("Classifications"), XmlArrayItem("Classification")] public List<Classification> Classifications = new List<Classification>();
-		/// <summary>The quarantine site's URL, as registered by RegisterSSM.</summary>
+		/// <summary>The quarantine site's URL, as registered by RegisterSSM; new-password mails link to it.</summary>
 		[XmlElement] public string SiteURL;
 		/// <summary>When the data file was loaded: messages are logged DaysAgo days before it.</summary>
 		[XmlIgnore] public readonly DateTime Loaded = DateTime.Now;

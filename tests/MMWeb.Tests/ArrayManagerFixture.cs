@@ -36,7 +36,7 @@ namespace MMWeb.Tests
 			string data = Path.Combine(work, "sample.xml");
 			File.Copy(Path.Combine(RepoRoot, "stubs", "ArrayManager", "sample.xml"), data);
 			Outbox = Path.Combine(work, "outbox");
-			Port = FreePort();
+			Port = (ushort)FreePort();
 			string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ArrayManager.exe");
 			ProcessStartInfo start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" --port {2} --outbox \"{3}\"", exe, data, Port, Outbox));
 			start.UseShellExecute = false;
@@ -56,13 +56,27 @@ namespace MMWeb.Tests
 			throw new InvalidOperationException("The Array Manager stand-in did not start");
 		}
 
-		static ushort FreePort()
+		static readonly Random s_random = new Random();
+
+		/// <summary>A free loopback port below 32768 (the FastCGI server reads site ports as Int16).</summary>
+		public static int FreePort()
 		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return (ushort)port;
+			while (true)
+			{
+				TcpListener listener = new TcpListener(IPAddress.Loopback, s_random.Next(20000, 32000));
+				try
+				{
+					listener.Start();
+					return ((IPEndPoint)listener.LocalEndpoint).Port;
+				}
+				catch (SocketException)
+				{
+				}
+				finally
+				{
+					listener.Stop();
+				}
+			}
 		}
 
 		public void Dispose()

@@ -1,17 +1,21 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
+using Microsoft.Win32;
 using MMWebConfig;
+using MMWebInterface;
 using MMWebLibrary;
 using Xunit;
 
 namespace MMWeb.Tests
 {
 	/// <summary>
-	/// The tabs' validators work on Windows Forms text boxes, which need an X display. Without one
+	/// The configuration tool's forms and text boxes need an X display. Without one
 	/// an Xvfb is started; the connection held here keeps it up until this process ends, and then
 	/// it ends too (-terminate).
 	/// </summary>
@@ -37,133 +41,216 @@ namespace MMWeb.Tests
 		}
 	}
 
-	public class ConfigToolTests : IClassFixture<DisplayFixture>
+	/// <summary>
+	/// The configuration tool's jobs, on copies of the two sites' Web.config and of the IIS stand-in's
+	/// file (laid out as in the repository, so the file's relative paths find the copies), with the
+	/// sites' registry Location values in a registry store of the test run's own.
+	/// </summary>
+	public class ConfigToolTests : IClassFixture<DisplayFixture>, IClassFixture<ArrayManagerFixture>
 	{
-		// Used when a site's Web.config is not in the repository: the keys and nodes the tool reads.
-		const string ConsoleConfig = @"<configuration>
-  <appSettings>
-    <add key=""arrayMgrServer"" value=""127.0.0.1"" /><add key=""arrayMgrPort"" value=""19001"" />
-    <add key=""isConfigured"" value=""1"" /><add key=""pageSize"" value=""50"" /><add key=""authMode"" value=""3"" />
-  </appSettings>
-  <system.web>
-    <authentication mode=""Forms""><forms loginUrl=""Login.aspx"" timeout=""30"" /></authentication>
-    <sessionState mode=""InProc"" timeout=""30"" />
-  </system.web>
-</configuration>";
+		static readonly string s_registry = Path.Combine(Path.GetTempPath(), "mmweb-registry-" + Guid.NewGuid().ToString("N"));
+		readonly ArrayManagerFixture m_am;
+		readonly string m_dir = Path.Combine(Path.GetTempPath(), "mmweb-config-" + Guid.NewGuid().ToString("N"));
 
-		const string MailConfig = @"<configuration>
-  <appSettings>
-    <add key=""arrayMgrServer"" value=""127.0.0.1"" /><add key=""arrayMgrPort"" value=""19001"" />
-    <add key=""arrayMgrUser"" value=""admin"" /><add key=""arrayMgrDomain"" value=""local"" />
-    <add key=""arrayMgrPassword"" value="""" /><add key=""siteURL"" value="""" />
-    <add key=""isConfigured"" value=""0"" /><add key=""SSMPageSize"" value=""50"" />
-  </appSettings>
-  <system.web>
-    <authentication mode=""Forms""><forms loginUrl=""Default.aspx"" timeout=""30"" /></authentication>
-    <sessionState mode=""InProc"" timeout=""30"" />
-  </system.web>
-</configuration>";
-
-		static string SiteCopy(string part, string minimal)
+		public ConfigToolTests(ArrayManagerFixture am)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "mmweb-config-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			DirectoryInfo root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-			while (root != null && !File.Exists(Path.Combine(root.FullName, "MMWeb.slnx")))
-				root = root.Parent;
-			string source = root == null ? "" : Path.Combine(root.FullName, part, "Web.config");
-			if (File.Exists(source))
-				File.Copy(source, Path.Combine(dir, "Web.config"));
-			else
-				File.WriteAllText(Path.Combine(dir, "Web.config"), minimal);
-			return dir;
+			m_am = am;
+			foreach (string site in new[] { "003_MMWebConsole", "004_MMWebMail" })
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.Load(Path.Combine(ArrayManagerFixture.RepoRoot, site, "Web.config"));
+				new AppSettings().SetSettingValue(doc, "arrayMgrPort", am.Port.ToString());
+				doc.Save(Path.Combine(Directory.CreateDirectory(Path.Combine(m_dir, site)).FullName, "Web.config"));
+			}
+			string metabase = Path.Combine(Directory.CreateDirectory(Path.Combine(m_dir, "stubs", "IIS")).FullName, "metabase.xml");
+			File.Copy(Path.Combine(ArrayManagerFixture.RepoRoot, "stubs", "IIS", "metabase.xml"), metabase);
+			Environment.SetEnvironmentVariable(IIS.Metabase.PathVariable, metabase);
+			// Mono reads the store's folder when the registry is first used.
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", s_registry);
+			SetLocation(typeof(AdminWebConsole), "MMWebConsole");
+			SetLocation(typeof(SpamSelfMgmt), "MMWebMail");
+		}
+
+		/// <summary>What the installer writes: the site's virtual directory under the key the tab reads.</summary>
+		static void SetLocation(Type tab, string virtualDirectory)
+		{
+			string key = (string)tab.GetField("m_regPath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Registry.LocalMachine.CreateSubKey(key).SetValue("Location", virtualDirectory);
+		}
+
+		string Config(string site)
+		{
+			return Path.Combine(m_dir, site, "Web.config");
+		}
+
+		static T Find<T>(Control parent, string name) where T : Control
+		{
+			return (T)parent.Controls.Find(name, true)[0];
+		}
+
+		/// <summary>
+		/// Until disposed, answers the modal forms that the code under test shows: the first form of
+		/// type T is handed to answer, every other one (message boxes) is closed.
+		/// </summary>
+		sealed class Dialogs<T> : IDisposable where T : Form
+		{
+			readonly Timer m_timer = new Timer();
+
+			public Dialogs(Action<T> answer)
+			{
+				m_timer.Interval = 50;
+				m_timer.Tick += delegate
+				{
+					foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+					{
+						if (form is T && answer != null)
+						{
+							// Answered from the form's own loop, so a message box it shows is closed here.
+							form.BeginInvoke(answer, form);
+							answer = null;
+						}
+						else
+							form.Close();
+					}
+				};
+				m_timer.Start();
+			}
+
+			public void Dispose()
+			{
+				m_timer.Dispose();
+			}
 		}
 
 		[Fact]
-		public void ConsoleSettingsSurviveSaveAndLoad()
+		public void MainFormFillsBothTabsAndCancelWritesNothing()
 		{
-			string dir = SiteCopy("003_MMWebConsole", ConsoleConfig);
-			Console_WebSiteSettings settings = new Console_WebSiteSettings(dir, null);
-			settings.Load();
-			settings.arrayManagerSettings.server = "mail.example";
-			settings.uiSettings.mailsPerPage = 25;
-			settings.authenticationSettings.authenticationMode = "Windows";
-			settings.authenticationSettings.timeOutMinutes = 120;
-			settings.Save();
+			string console = File.ReadAllText(Config("003_MMWebConsole")), mail = File.ReadAllText(Config("004_MMWebMail"));
+			using (new Dialogs<Form>(null))
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				TabControl tabs = Find<TabControl>(form, "tabControl");
+				tabs.SelectedIndex = 1;
+				Assert.Equal("5", Find<TextBox>(tabs.TabPages[0], "txtMailsPerPage").Text);
+				Assert.Equal("ssm123", Find<TextBox>(tabs.TabPages[1], "passwordTextBox").Text);
+				Button apply = Find<Button>(form, "btnApply");
+				Assert.False(apply.Enabled);
+				Find<TextBox>(tabs.TabPages[1], "txtMailsPerPage").Text = "9";
+				Assert.True(apply.Enabled);
+				Find<Button>(form, "btnCancel").PerformClick();
+				Assert.False(form.Visible);
+			}
+			Assert.Equal(console, File.ReadAllText(Config("003_MMWebConsole")));
+			Assert.Equal(mail, File.ReadAllText(Config("004_MMWebMail")));
+		}
 
-			Console_WebSiteSettings reread = new Console_WebSiteSettings(dir, null);
-			reread.Load();
-			Assert.Equal("mail.example", reread.arrayManagerSettings.server);
-			Assert.Equal(25, reread.uiSettings.mailsPerPage);
-			Assert.Equal("Windows", reread.authenticationSettings.authenticationMode);
-			Assert.Equal(120, reread.authenticationSettings.timeOutMinutes);
+		[Fact]
+		public void ConsoleTabChecksTheConnectionRollsBackAFailedSaveAndSaves()
+		{
+			AdminWebConsole tab = new AdminWebConsole();
+			Assert.True(tab.OnEnter());
+			Find<TextBox>(tab, "usrTextBox").Text = "config";
+			Find<TextBox>(tab, "domainTextBox").Text = "ARRAY";
+			Find<TextBox>(tab, "pwdTextBox").Text = "wrong";
+			Find<RadioButton>(tab, "windowsAuthRadioButton").Checked = true;
+			Find<TextBox>(tab, "txtMailsPerPage").Text = "7";
+			string config = Config("003_MMWebConsole"), original = File.ReadAllText(config);
+			using (new Dialogs<Form>(null))
+			{
+				Assert.False(tab.SaveSettings(true));
+				Find<TextBox>(tab, "pwdTextBox").Text = "config123";
+				// Someone breaks the file while the tab is open: the save fails after setting IIS.
+				File.WriteAllText(config, "broken");
+				Assert.False(tab.SaveSettings(true));
+				Assert.Equal(original, File.ReadAllText(config));
+				Assert.Equal(1, IIS.Metabase.Read("MMWebConsole").AuthFlags);
+				Assert.True(tab.SaveSettings(true));
+			}
+			Assert.Equal(4, IIS.Metabase.Read("MMWebConsole").AuthFlags);
 			XmlDocument doc = new XmlDocument();
-			doc.Load(Path.Combine(dir, "Web.config"));
+			doc.Load(config);
+			Assert.Equal("7", new AppSettings().GetSettingValue(doc, "pageSize"));
 			Assert.Equal("1", new AppSettings().GetSettingValue(doc, "authMode"));
 		}
 
 		[Fact]
-		public void QuarantineSettingsSurviveSaveAndLoadWithThePasswordEncrypted()
+		public void QuarantineTabSavesAndRegistersTheSite()
 		{
-			string dir = SiteCopy("004_MMWebMail", MailConfig);
-			Spam_WebSiteSettings settings = new Spam_WebSiteSettings(dir, null);
-			settings.Load();
-			settings.arrayManagerSettings.password = "s3cret";
-			settings.uiSettings.SSMMailsPerPage = 15;
-			settings.machineKeySettings.autoGenerateKeys = false;
-			settings.machineKeySettings.GenerateNewKeys();
-			settings.sessionStateSettings.mode = "StateServer";
-			settings.Save();
-
-			Spam_WebSiteSettings reread = new Spam_WebSiteSettings(dir, null);
-			reread.Load();
-			Assert.Equal("s3cret", reread.arrayManagerSettings.password);
-			Assert.Equal(15, reread.uiSettings.SSMMailsPerPage);
-			Assert.False(reread.machineKeySettings.autoGenerateKeys);
-			Assert.Equal(settings.machineKeySettings.validationKey, reread.machineKeySettings.validationKey);
-			Assert.Equal("StateServer", reread.sessionStateSettings.mode);
-
-			// The quarantine site reads the password with this key and IV (Global.asax.cs, SessionSettings.cs).
+			SpamSelfMgmt tab = new SpamSelfMgmt();
+			Assert.True(tab.OnEnter());
+			Find<TextBox>(tab, "urlTextBox").Text = "http://127.0.0.1:8082/quarantine";
+			Find<ComboBox>(tab, "logoutComboBox").Text = "2 hours";
+			string config = Config("004_MMWebMail"), original = File.ReadAllText(config);
+			using (new Dialogs<Form>(null))
+			{
+				// The file broken while the tab is open: the save fails after setting IIS and registering the site.
+				File.WriteAllText(config, "broken");
+				Assert.False(tab.SaveSettings(true));
+				Assert.Equal(original, File.ReadAllText(config));
+				Assert.Equal(30, IIS.Metabase.Read("MMWebMail").TimeoutMinutes);
+				Assert.True(tab.SaveSettings(true));
+			}
+			Assert.Equal(120, IIS.Metabase.Read("MMWebMail").TimeoutMinutes);
 			XmlDocument doc = new XmlDocument();
-			doc.Load(Path.Combine(dir, "Web.config"));
-			string stored = new AppSettings().GetSettingValue(doc, "arrayMgrPassword");
-			Assert.NotEqual("s3cret", stored);
-			Assert.Equal("s3cret", PasswordEncrypt.Decrypt(stored, "KEY_PLACEHOLDER_", "IV_PLACE"));
+			doc.Load(config);
+			Assert.Equal("http://127.0.0.1:8082/quarantine", new AppSettings().GetSettingValue(doc, "siteURL"));
+			// The quarantine site reads the password with this key and IV (Global.asax.cs, SessionSettings.cs).
+			Assert.Equal("ssm123", PasswordEncrypt.Decrypt(new AppSettings().GetSettingValue(doc, "arrayMgrPassword"), "KEY_PLACEHOLDER_", "IV_PLACE"));
+			// The Array Manager links its mails to the registered site.
+			SpamManager manager = new SpamManager();
+			Assert.True(manager.Connect(ArrayManagerFixture.Server, m_am.Port, "ssmsite", "ARRAY", "ssm123"));
+			Assert.True(manager.CreateUserAndEmailPassword("dave@example.com"));
+			Assert.Contains(Directory.GetFiles(m_am.Outbox).Select(File.ReadAllText), mail => mail.Contains("http://127.0.0.1:8082/quarantine"));
 		}
 
 		[Fact]
-		public void FailedSaveRestoresTheBackupAndTheWebServerSettings()
+		public void UserAuthModeOKSetsTheModeOnTheArrayManager()
 		{
-			string dir = SiteCopy("003_MMWebConsole", ConsoleConfig);
-			string metabase = Path.Combine(dir, "metabase.xml");
-			File.WriteAllText(metabase, "<metabase><virtualDirectory name=\"Console\" path=\"" + dir + "\" authFlags=\"1\" timeout=\"30\" /></metabase>");
-			Environment.SetEnvironmentVariable(IIS.Metabase.PathVariable, metabase);
-			try
+			SpamManager manager = new SpamManager();
+			Assert.True(manager.Connect(ArrayManagerFixture.Server, m_am.Port, "ssmsite", "ARRAY", "ssm123"));
+			using (UserAuthMode dialog = new UserAuthMode(manager, SSMAuthMode.Combined, true))
+			using (new Dialogs<UserAuthMode>(d =>
 			{
-				IISUtil iis = new IISUtil("Console");
-				iis.GetVirtualDirInfo();
-				string original = File.ReadAllText(Path.Combine(iis.PhysicalFilePath, "Web.config"));
-				XMLConfigUtil backup = new XMLConfigUtil(iis.PhysicalFilePath);
-				Assert.True(backup.CreateBackup());
+				Find<ComboBox>(d, "modeComboBox").SelectedItem = SSMAuthMode.ssmAuthNTLM;
+				Find<CheckBox>(d, "enableADCheckBox").Checked = false;
+				Find<Button>(d, "btnOK").PerformClick();
+			}))
+				Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+			SSMAuthMode mode = SSMAuthMode.LoginBy;
+			bool enableAD = true;
+			manager.GetAuthenticationMode(ref mode, ref enableAD);
+			Assert.Equal(SSMAuthMode.ssmAuthNTLM, mode);
+			Assert.False(enableAD);
+		}
 
-				iis.SaveIISAuthSettings(4, 60);
-				Console_WebSiteSettings settings = new Console_WebSiteSettings(iis.PhysicalFilePath, null);
-				settings.Load();
-				settings.uiSettings.mailsPerPage = 7;
-				settings.Save();
-				// What a tab does when its save fails after writing.
-				backup.RestoreBackup();
-				iis.RollbackIISChanges();
-
-				Assert.Equal(original, File.ReadAllText(Path.Combine(dir, "Web.config")));
-				IIS.VirtualDirectory restored = IIS.Metabase.Read("Console");
-				Assert.Equal(1, restored.AuthFlags);
-				Assert.Equal(30, restored.TimeoutMinutes);
-			}
-			finally
+		[Fact]
+		public void AdvancedSessionStateAndGeneratedKeysAreAppliedToTheQuarantineSite()
+		{
+			string validationKey = null;
+			using (MainForm form = new MainForm())
 			{
-				Environment.SetEnvironmentVariable(IIS.Metabase.PathVariable, null);
+				form.Show();
+				TabControl tabs = Find<TabControl>(form, "tabControl");
+				tabs.SelectedIndex = 1;
+				using (new Dialogs<SpamMgmt_Advanced>(d =>
+				{
+					Find<RadioButton>(d, "radStateServer").Checked = true;
+					Find<RadioButton>(d, "radSpecifyAuthKeys").Checked = true;
+					Find<Button>(d, "btnGenerateKeys").PerformClick();
+					validationKey = Find<TextBox>(d, "txtValidationKey").Text;
+					Find<Button>(d, "btnOK").PerformClick();
+				}))
+				{
+					Find<Button>(tabs.TabPages[1], "advancedButton").PerformClick();
+					Find<Button>(form, "btnApply").PerformClick();
+				}
 			}
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Config("004_MMWebMail"));
+			Assert.Equal("StateServer", doc.SelectSingleNode("configuration/system.web/sessionState/@mode").Value);
+			Assert.Matches("^[0-9A-F]{128}$", validationKey);
+			Assert.Equal(validationKey, doc.SelectSingleNode("configuration/system.web/machineKey/@validationKey").Value);
 		}
 
 		class Tab : MarshalTabBase

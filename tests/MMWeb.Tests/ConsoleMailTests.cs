@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -37,11 +36,6 @@ namespace MMWeb.Tests
 			Match row = Regex.Match(m_console.Html, "name=\"chkMail\" value=\"([^\"]+)\">(?:(?!chkMail).)*>" + Regex.Escape(subject) + "</a>", RegexOptions.Singleline);
 			Assert.True(row.Success, subject + " is not listed");
 			return row.Groups[1].Value;
-		}
-
-		string OutboxMail(string subject)
-		{
-			return Directory.Exists(m_sites.Outbox) ? Directory.GetFiles(m_sites.Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
 		}
 
 		[Fact]
@@ -101,7 +95,7 @@ namespace MMWeb.Tests
 
 			Assert.Equal("/Mails.aspx", m_console.Url.AbsolutePath);
 			Assert.Equal(new[] { "Double your savings" }, Subjects());
-			Assert.StartsWith("To: alice@example.com\r\n", OutboxMail("Cheap medicines online"));
+			Assert.StartsWith("To: alice@example.com\r\n", m_sites.OutboxMail("Cheap medicines online"));
 		}
 
 		[Fact]
@@ -113,7 +107,7 @@ namespace MMWeb.Tests
 			string done = m_console.PostBack("txtFwdTo", "security@example.com", "chkDelete", "on");
 
 			Assert.Contains("forwarded to security@example.com", done);
-			Assert.StartsWith("To: security@example.com\r\n", OutboxMail("FW: Security alert for your account"));
+			Assert.StartsWith("To: security@example.com\r\n", m_sites.OutboxMail("FW: Security alert for your account"));
 			m_console.Get("Mails.aspx");
 			Assert.Empty(Subjects());
 		}

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -30,11 +29,6 @@ namespace MMWeb.Tests
 		static string Text(string html)
 		{
 			return Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<script.*?</script>|<[^>]+>", " ", RegexOptions.Singleline)), "\\s+", " ");
-		}
-
-		string OutboxMail(string subject)
-		{
-			return Directory.Exists(m_sites.Outbox) ? Directory.GetFiles(m_sites.Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
 		}
 
 		[Fact]
@@ -109,7 +103,7 @@ namespace MMWeb.Tests
 			sender = Text(m_console.PostBack("hidMode", "1", "hidNotify", "1", "chkMail", "B4F0A1C2.0001"));
 			Assert.DoesNotContain("B4F0A1C2.0001", sender);
 			Assert.Contains("B4F0A1C2.0002", sender);
-			Assert.Contains("To: alice@example.com", OutboxMail("Undeliverable: B4F0A1C2.0001"));
+			Assert.Contains("To: alice@example.com", m_sites.OutboxMail("Undeliverable: B4F0A1C2.0001"));
 		}
 
 		[Fact]
@@ -132,7 +126,7 @@ namespace MMWeb.Tests
 			domains = Text(m_console.PostBack("hidMode", "6", "hidNotify", "0", "chkMail", "example.net+False"));
 			Assert.DoesNotContain("example.net", domains);
 			Assert.Contains("example.org", domains);
-			Assert.Null(OutboxMail("Undeliverable: Quarterly figures"));
+			Assert.Null(m_sites.OutboxMail("Undeliverable: Quarterly figures"));
 		}
 
 		[Fact]
@@ -146,7 +140,7 @@ namespace MMWeb.Tests
 			domain = Text(m_console.PostBack("hidAction", "killmsg_notify", "chkMail", "B4F0A10A.0005"));
 			Assert.DoesNotContain("B4F0A10A.0005", domain);
 			Assert.Contains("B4F0A112.0006", domain);
-			Assert.Contains("To: alice@example.com", OutboxMail("Undeliverable: Invoice 1042"));
+			Assert.Contains("To: alice@example.com", m_sites.OutboxMail("Undeliverable: Invoice 1042"));
 		}
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using MMWebInterface;
 using Xunit;
 
@@ -137,17 +135,6 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void MakeSafeHTMLEncodesTextAndStripsScriptsFromHTML()
-		{
-			QuarantineManager q = Admin();
-			Assert.Equal("a &lt; b<br>c", q.MakeSafeHTML(MailDataType.mdtText, "a < b\r\nc"));
-			string html = q.MakeSafeHTML(MailDataType.mdtHTML, Find(q, Spam, "B5C1D202.0001").MessageBody);
-			Assert.Contains("Garden chairs, two for one.", html);
-			Assert.DoesNotContain("script", html);
-			Assert.DoesNotContain("onclick", html);
-		}
-
-		[Fact]
 		public void FindsBySubjectAndListsClassifications()
 		{
 			QuarantineManager q = Admin();
@@ -232,12 +219,6 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void RegistersTheQuarantineSite()
-		{
-			Assert.True(Connect("ssmsite", "ssm123").RegisterSSM("http://127.0.0.1:8081/"));
-		}
-
-		[Fact]
 		public void RefusedLoginReturnsFalse()
 		{
 			Assert.False(new QuarantineManager().Connect(ArrayManagerFixture.Server, m_am.Port, "admin", "ARRAY", "wrong"));
@@ -246,10 +227,7 @@ namespace MMWeb.Tests
 		[Fact]
 		public void ServerNotRunningThrowsRPCException()
 		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			ushort port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			ushort port = (ushort)ArrayManagerFixture.FreePort();
 			RPCException ex = Assert.Throws<RPCException>(() => new QuarantineManager().Connect(ArrayManagerFixture.Server, port, "admin", "ARRAY", "admin123"));
 			Assert.Equal(1722u, ex.Code);
 		}

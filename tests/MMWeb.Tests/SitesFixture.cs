@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -37,10 +36,10 @@ namespace MMWeb.Tests
 			Directory.CreateDirectory(m_work);
 			string data = Path.Combine(m_work, "sample.xml");
 			File.Copy(Path.Combine(root, "stubs", "ArrayManager", "sample.xml"), data);
-			int arrayManagerPort = FreePort();
+			int arrayManagerPort = ArrayManagerFixture.FreePort();
 			ArrayManagerPort = (ushort)arrayManagerPort;
-			int consolePort = FreePort();
-			int mailPort = FreePort();
+			int consolePort = ArrayManagerFixture.FreePort();
+			int mailPort = ArrayManagerFixture.FreePort();
 			m_env["RUN_DIR"] = Path.Combine(m_work, "run");
 			m_env["ARRAY_MANAGER_DATA"] = data;
 			m_env["ARRAY_MANAGER_PORT"] = arrayManagerPort.ToString();
@@ -100,27 +99,10 @@ namespace MMWeb.Tests
 			}
 		}
 
-		static readonly Random s_random = new Random();
-
-		/// <summary>A free loopback port below 32768 (the FastCGI server reads site ports as Int16).</summary>
-		static int FreePort()
+		/// <summary>The mail in the outbox with that subject, or null.</summary>
+		public string OutboxMail(string subject)
 		{
-			while (true)
-			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, s_random.Next(20000, 32000));
-				try
-				{
-					listener.Start();
-					return ((IPEndPoint)listener.LocalEndpoint).Port;
-				}
-				catch (SocketException)
-				{
-				}
-				finally
-				{
-					listener.Stop();
-				}
-			}
+			return Directory.Exists(Outbox) ? Directory.GetFiles(Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
 		}
 
 		public void Dispose()

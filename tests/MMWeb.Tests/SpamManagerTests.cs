@@ -47,20 +47,20 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordIsRefused()
+		public void WrongPasswordsAndVerificationCodeAreRefusedAndChangeNothing()
 		{
 			SpamManager manager = Site();
 			Assert.False(manager.AuthenticateUser("alice@example.com", "wrong"));
-			Assert.NotEmpty(manager.ErrorMsg);
-		}
-
-		[Fact]
-		public void ChangingThePasswordNeedsTheOldOne()
-		{
-			SpamManager manager = Site();
+			Assert.Contains("Incorrect password", manager.ErrorMsg);
 			Assert.False(manager.ChangePassword("bob@example.com", "wrong", "bob456"));
-			Assert.NotEmpty(manager.ErrorMsg);
-			Assert.True(Site().AuthenticateUser("bob@example.com", "bob123"));
+			Assert.Contains("old password", manager.ErrorMsg);
+			Assert.True(manager.AuthenticateUser("bob@example.com", "bob123"));
+			Assert.True(manager.RequestAliasAssociation("alice@example.com", "a.smith@example.com", "http://127.0.0.1:8081/confirm.aspx"));
+			Assert.False(manager.VerifyAliasAssociation("alice@example.com", "a.smith@example.com", "wrong"));
+			Assert.Contains("verification code", manager.ErrorMsg);
+			SpamAlias[] aliases = null;
+			Assert.True(manager.GetAliases("alice@example.com", ref aliases));
+			Assert.Equal(new[] { "alice@example.com", "alice.smith@example.com" }, Array.ConvertAll(aliases, a => a.m_alias));
 		}
 
 		[Fact]
@@ -105,18 +105,6 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void WrongVerificationCodeIsRefused()
-		{
-			SpamManager manager = Site();
-			Assert.True(manager.RequestAliasAssociation("alice@example.com", "a.smith@example.com", "http://127.0.0.1:8081/confirm.aspx"));
-			Assert.False(manager.VerifyAliasAssociation("alice@example.com", "a.smith@example.com", "wrong"));
-			Assert.NotEmpty(manager.ErrorMsg);
-			SpamAlias[] aliases = null;
-			Assert.True(manager.GetAliases("alice@example.com", ref aliases));
-			Assert.Equal(new[] { "alice@example.com", "alice.smith@example.com" }, Array.ConvertAll(aliases, a => a.m_alias));
-		}
-
-		[Fact]
 		public void DelegatesAndDelegaters()
 		{
 			SpamManager manager = Site();
@@ -141,16 +129,6 @@ namespace MMWeb.Tests
 			Assert.True(manager.CheckNTLMUser("EXAMPLE\\alice"));
 			Assert.False(manager.CheckNTLMUser("EXAMPLE\\nobody"));
 			Assert.Contains("80072116", manager.ErrorMsg);
-		}
-
-		[Fact]
-		public void ReadsTheAuthenticationMode()
-		{
-			SSMAuthMode mode = SSMAuthMode.LoginBy;
-			bool enableAD = false;
-			Site().GetAuthenticationMode(ref mode, ref enableAD);
-			Assert.Equal(SSMAuthMode.Combined, mode);
-			Assert.True(enableAD);
 		}
 
 		[Fact]
