@@ -55,10 +55,8 @@ namespace MMWeb.Tests
 			foreach (string[] account in new[] { new[] { "ARRAY\\admin", "admin123" }, new[] { "ARRAY\\reader", "reader123" } })
 			{
 				bool admin = account[0] == "ARRAY\\admin";
-				SiteSession browser = new SiteSession(m_sites.ConsoleUrl);
-				browser.Get("");
-				browser.PostBack("txtUsername", account[0], "txtPwd", account[1]);
-				string tree = browser.Get("tree.aspx");
+				SiteSession browser = m_sites.SignInToConsole(account[0], account[1]);
+				string tree = browser.Html;
 				foreach (string node in new[] { "> Servers</a>", "> Alert History</a>", "MMToday.aspx" })
 					Assert.Equal(admin, tree.Contains(node));
 				string mails = browser.Get("Mails.aspx?dayfolderid=3;1&folderid=3");

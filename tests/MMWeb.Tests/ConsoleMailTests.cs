@@ -17,11 +17,7 @@ namespace MMWeb.Tests
 		public ConsoleMailTests(SitesFixture sites)
 		{
 			m_sites = sites;
-			m_console = new SiteSession(sites.ConsoleUrl);
-			m_console.Get("");
-			m_console.PostBack("txtUsername", "ARRAY\\admin", "txtPwd", "admin123");
-			// The tree keeps the folders and day folders in the session for the other pages.
-			m_console.Get("tree.aspx");
+			m_console = sites.SignInToConsole("ARRAY\\admin", "admin123");
 		}
 
 		/// <summary>The subjects of the listed messages, in order.</summary>

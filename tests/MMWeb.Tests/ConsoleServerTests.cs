@@ -18,11 +18,7 @@ namespace MMWeb.Tests
 		public ConsoleServerTests(SitesFixture sites)
 		{
 			m_sites = sites;
-			m_console = new SiteSession(sites.ConsoleUrl);
-			m_console.Get("");
-			m_console.PostBack("txtUsername", "ARRAY\\admin", "txtPwd", "admin123");
-			// The tree keeps the servers and their services' status in the session for the server pages.
-			m_console.Get("tree.aspx");
+			m_console = sites.SignInToConsole("ARRAY\\admin", "admin123");
 		}
 
 		/// <summary>The page's text without tags and scripts, white space collapsed.</summary>

@@ -99,6 +99,19 @@ namespace MMWeb.Tests
 			}
 		}
 
+		/// <summary>
+		/// A console session signed in with that account, the tree loaded: the tree keeps the folders, day
+		/// folders, servers and their services' status in the session for the other pages.
+		/// </summary>
+		public SiteSession SignInToConsole(string user, string password)
+		{
+			SiteSession console = new SiteSession(ConsoleUrl);
+			console.Get("");
+			console.PostBack("txtUsername", user, "txtPwd", password);
+			console.Get("tree.aspx");
+			return console;
+		}
+
 		/// <summary>The mail in the outbox with that subject, or null.</summary>
 		public string OutboxMail(string subject)
 		{
