@@ -128,7 +128,6 @@ namespace MMWebConsole
 								m_ALSearchResults = l_searchItems;
 								break;
 							}
-							--m_currPage;
 						}
 						break;	// end of PageNav.pnNext
 					case PageNav.pnFirst:

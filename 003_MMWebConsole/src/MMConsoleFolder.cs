@@ -96,7 +96,12 @@ namespace MMWebConsole
 				PopulateFolders();
 			}
 
-			// Throws when population failed and the list stayed null.
+			// Population failed and the list stayed null: the error is in ErrorMsg.
+			if (m_folderList == null)
+			{
+				return null;
+			}
+
 			foreach (MailFolder item in m_folderList)
 			{
 				if (item.FolderID == folderID)
@@ -159,15 +164,14 @@ namespace MMWebConsole
 		/// <returns>The string in the path</returns>
 		public string GetTreePath(char separator, MailFolder f)
 		{
-			// Recursion stops at a folder with parent id 0. The separator argument is not used at
-			// any level; ',' is always used.
+			// Recursion stops at a folder with parent id 0. The separator is used at every level.
 			if (f.ParentFolderID == 0)
 			{
 				return "Folders";
 			}
 			// Every level makes a lookup through GetFolder, so a missing parent yields a null
 			// folder and the next step throws.
-			return GetTreePath(GetFolder(f.ParentFolderID)) + "," + f.FolderName;
+			return GetTreePath(separator, GetFolder(f.ParentFolderID)) + separator + f.FolderName;
 		}
 	}
 }

@@ -102,7 +102,7 @@ namespace MMWebConsole
 			{
 				int cfg = 0;
 				NameValueCollection appSettings = ConfigurationSettings.AppSettings;
-				string cfgInfo = appSettings.Get("isConfigured").ToString();
+				string cfgInfo = appSettings.Get("isConfigured");
 				if (cfgInfo != null)
 				{
 					cfg = (Int16) System.Convert.ToInt16(cfgInfo);
@@ -523,6 +523,8 @@ namespace MMWebConsole
 
 			MMConsoleFolder console = new MMConsoleFolder(Session);
 			MailFolder parentFolder = console.GetFolder(idFolder);
+			if (parentFolder == null)
+				return null;
 			MailDayFolder[] dayFolders = console.GetDayFolders(idFolder, parentFolder.FolderRetentionDays);
 			
 			if (idDay >= 0 && idDay < dayFolders.Length)

@@ -37,7 +37,8 @@ namespace MMWebConsole
 		#region Session Variable Management Methods
 		private void InitMap()
 		{
-			// We have to make sure the map isn't reinitialized
+			// We have to make sure the map isn't reinitialized, also by two requests at once
+			lock (m_sessionVarMap)
 			if (m_sessionVarMap.Count == 0)
 			{
 				m_sessionVarMap.Add(SessionVariables.svFolders			,"Folders"		);

@@ -157,8 +157,8 @@ namespace MMWebConsole
 					{
 						do
 						{
-							// Each pass moves back one page before refetching, and moves back
-							// again if that page is still empty while more pages remain.
+							// Each pass moves back one page before refetching; the next pass
+							// moves back again if that page is still empty while more pages remain.
 							m_currPage--;
 
 							alMails = m_mails.GetMails(PageNav.pnSame, m_dayFolderId, m_folderId, m_currPage, m_pageSize, ref m_morePages);
@@ -170,7 +170,6 @@ namespace MMWebConsole
 								m_ALMails = alMails;
 								break;
 							}
-							m_currPage--;
 						} while(alMails.Count == 0);
 
 						break;

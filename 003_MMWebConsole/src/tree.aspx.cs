@@ -619,6 +619,12 @@ namespace MMWebConsole
                     TreeNode   childNode = new TreeNode();
                     MailFolder childFolder = (MailFolder)childFolders[loopCtr];
                     
+                    // Folders flagged IsDeleted are in the table but get no node, as in OnExpand.
+                    if (childFolder.IsDeleted)
+                    {
+                        continue;
+                    }
+
                     if ( childFolder.FolderType == 3 )
                     {
                         sURLParam = FolderURLParam  + childFolder.FolderID.ToString();
@@ -1108,6 +1114,7 @@ namespace MMWebConsole
         {
            int          loopCtr   = 0; 
            int          loopCtr2  = 0; 
+           int          levelCount = 0;
 
            string       strNode;
 
@@ -1123,6 +1130,7 @@ namespace MMWebConsole
  
                 if (node == null) return;
 
+                levelCount = node.Nodes.Count;
                 for (loopCtr2 = 0; loopCtr2 < node.Nodes.Count; loopCtr2++)
                 {
                     if (node.Nodes[loopCtr2].Text == strNode)
@@ -1140,7 +1148,7 @@ namespace MMWebConsole
                     }
                 }
                 // The inner loop reaches Count only when nothing matched at this level.
-                if (loopCtr2 == node.Nodes.Count) return;
+                if (loopCtr2 == levelCount) return;
 
            }
 

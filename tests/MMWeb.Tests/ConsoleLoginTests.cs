@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace MMWeb.Tests
@@ -46,6 +47,25 @@ namespace MMWeb.Tests
 			foreach (string folder in new[] { "Content Security", "Virus", "Attachments", "Spam", "Parked", "Recycle Bin" })
 				Assert.Contains("> " + folder + "</a>", tree);
 			Assert.Contains("href=\"FolderContents.aspx?folderid=3\" target=\"frmMails\"", tree);
+		}
+
+		[Fact]
+		public void SyncedTreeLeavesOutDeletedFoldersAndSelectsTheListedDay()
+		{
+			SiteSession browser = m_sites.SignInToConsole("ARRAY\\admin", "admin123");
+			// The sample's deleted folder (Old Rules, in Content Security) is shown in neither build.
+			foreach (string tree in new[] { "Tree.aspx?folderid=4", "Tree.aspx?folderid=4&sync=1" })
+			{
+				Assert.Contains("> Virus</a>", browser.Get(tree));
+				Assert.DoesNotContain("Old Rules", browser.Html);
+			}
+
+			// A mail list hands the tree its path (Parked: the second folder, with one day), which
+			// the tree then selects.
+			string path = Regex.Match(browser.Get("Mails.aspx?dayfolderid=6;0&folderid=6"), "SyncTree\\(\"([^\"]+)\"\\)").Groups[1].Value;
+			browser.Get("tree.aspx");
+			string synced = browser.PostBack("__EVENTTARGET", "TreeView1", "__EVENTARGUMENT", "syncit", "hidGoTo", path);
+			Assert.Contains("href=\"Mails.aspx?dayfolderid=6;0&amp;folderid=6\" target=\"frmMails\" class=\"selected\"", synced);
 		}
 
 		[Fact]

@@ -10,14 +10,30 @@ namespace MMWeb.Tests
 		}
 	}
 
+	/// <summary>Both sites without isConfigured in their Web.config.</summary>
+	public class UnsetConfiguredSitesFixture : SitesFixture
+	{
+		public UnsetConfiguredSitesFixture() : base(null)
+		{
+		}
+	}
+
 	/// <summary>The sites before the configuration tool has saved their settings.</summary>
-	public class NotConfiguredTests : IClassFixture<NotConfiguredSitesFixture>
+	public class NotConfiguredTests : IClassFixture<NotConfiguredSitesFixture>, IClassFixture<UnsetConfiguredSitesFixture>
 	{
 		readonly NotConfiguredSitesFixture m_sites;
+		readonly UnsetConfiguredSitesFixture m_unset;
 
-		public NotConfiguredTests(NotConfiguredSitesFixture sites)
+		public NotConfiguredTests(NotConfiguredSitesFixture sites, UnsetConfiguredSitesFixture unset)
 		{
 			m_sites = sites;
+			m_unset = unset;
+		}
+
+		[Fact]
+		public void ConsoleWithoutTheSettingShowsTheNotConfiguredPage()
+		{
+			Assert.Contains("Not configured", new SiteSession(m_unset.ConsoleUrl).Get("Login.aspx"));
 		}
 
 		[Fact]

@@ -60,7 +60,7 @@ namespace MMWeb.Tests
 		public void ListsFoldersWithTheAccountsRightsAndDayFolders()
 		{
 			MailFolder[] folders = Admin().GetAllFolders();
-			Assert.Equal(new[] { "Recycle Bin", "Spam", "Content Security", "Virus", "Attachments", "Parked" }, Array.ConvertAll(folders, f => f.FolderName));
+			Assert.Equal(new[] { "Recycle Bin", "Spam", "Content Security", "Virus", "Attachments", "Parked", "Old Rules" }, Array.ConvertAll(folders, f => f.FolderName));
 			MailFolder spam = folders[1];
 			Assert.Equal((ushort)FolderRights.frFullAccess, spam.Rights);
 			Assert.Equal(7, spam.NumFiles);

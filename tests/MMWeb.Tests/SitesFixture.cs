@@ -28,7 +28,7 @@ namespace MMWeb.Tests
 		{
 		}
 
-		/// <summary>isConfigured: the value the copies' Web.config get for it.</summary>
+		/// <summary>isConfigured: the value the copies' Web.config get for it; null leaves it out.</summary>
 		protected SitesFixture(string isConfigured)
 		{
 			string root = ArrayManagerFixture.RepoRoot;
@@ -67,7 +67,11 @@ namespace MMWeb.Tests
 				XmlElement port = (XmlElement)doc.SelectSingleNode("configuration/appSettings/add[@key='arrayMgrPort']");
 				if (port != null)
 					port.SetAttribute("value", arrayManagerPort.ToString());
-				((XmlElement)doc.SelectSingleNode("configuration/appSettings/add[@key='isConfigured']")).SetAttribute("value", isConfigured);
+				XmlElement setting = (XmlElement)doc.SelectSingleNode("configuration/appSettings/add[@key='isConfigured']");
+				if (isConfigured == null)
+					setting.ParentNode.RemoveChild(setting);
+				else
+					setting.SetAttribute("value", isConfigured);
 				doc.Save(config);
 			}
 			return copy;

@@ -136,7 +136,7 @@ namespace MMWebConsole.Modules
 			}
 			else
 			{
-				// Hours 1 to 11 fall through unchanged and leave am as it was.
+				// Hours 1 to 11 stay unchanged with am 1.
 				if (hour > 12)
 				{
 					hour -= 12;
@@ -149,6 +149,8 @@ namespace MMWebConsole.Modules
 				}
 				else if (hour == 12)
 					am = 2;
+				else
+					am = 1;
 			}
 		}
 		#region Web Form Designer generated code
