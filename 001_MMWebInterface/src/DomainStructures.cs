@@ -164,9 +164,8 @@ namespace MMWebInterface
 		}
 
 		/// <summary>
-		/// MaxValue means no expiry, and zero or less means expired. Days are shown only from 2
-		/// days up, so a TTL of 1 day 3 hours 5 minutes prints as "3 Hours, 5 Mins" and the day is
-		/// dropped.
+		/// MaxValue means no expiry, and zero or less means expired. Days are shown only from 1
+		/// day up, so a TTL of 3 hours 5 minutes prints as "3 Hours, 5 Mins".
 		/// </summary>
 		public string TimeToLiveString 
 		{
@@ -180,7 +179,7 @@ namespace MMWebInterface
 				if (m_ttl > TimeSpan.Zero)
 				{
 					String strFmt;
-					if (m_ttl.Days >= 2)
+					if (m_ttl.Days >= 1)
 						strFmt = "{0} Days, {1} Hours, {2} Mins";
 					else
 						strFmt = "{1} Hours, {2} Mins";

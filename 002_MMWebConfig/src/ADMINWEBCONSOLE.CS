@@ -92,7 +92,7 @@ namespace MMWebConfig
 		private string GetVirtualDirectory()
 		{
 			RegistryKey hklm = Registry.LocalMachine;
-			RegistryKey confKey = hklm.OpenSubKey(m_regPath);
+			using (RegistryKey confKey = hklm.OpenSubKey(m_regPath))
 			if (confKey != null)
 			{
 				if (confKey.GetValue("Location") != null)

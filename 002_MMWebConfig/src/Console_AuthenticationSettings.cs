@@ -51,8 +51,8 @@ namespace MMWebConfig
 		}
 
 		/// <summary>
-		/// Unlike Load, Save requires the forms and sessionState nodes to exist and throws if
-		/// either is missing.
+		/// Unlike Load, Save requires the sessionState node to exist and throws if it is missing;
+		/// a missing forms node is created.
 		/// </summary>
 		public void Save(XmlDocument xmlDocument)
 		{
@@ -93,7 +93,7 @@ namespace MMWebConfig
 			XmlNode formsNode = xmlDocument.SelectSingleNode("configuration/system.web/authentication/forms");
 			if(formsNode == null)
 			{
-				throw new Exception("Invalid web.config file. Missing configuration/system.web/authentication/forms node.");
+				formsNode = authenticationNode.AppendChild(xmlDocument.CreateElement("forms"));
 			}
 
 			if(formsNode.Attributes["timeout"] == null)

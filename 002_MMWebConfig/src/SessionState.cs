@@ -7,6 +7,8 @@ namespace MMWebConfig
 	{
 		ssInProc,
 		ssStateServer,
-		ssSQL
+		ssSQL,
+		/// <summary>A mode the form has no button for (Off, Custom): kept as it is.</summary>
+		ssOther
 	}
 }

@@ -345,8 +345,8 @@ namespace MMWebConfig
 		private void SetSessionStateControls()
 		{
 			// Checking a radio button raises its CheckedChanged handler, and that handler is the
-			// only place m_sessionStateMode is set. The mode names must match exactly, including
-			// case.
+			// only other place m_sessionStateMode is set. The mode names must match exactly,
+			// including case; any other mode (Off, Custom) checks no button and OK keeps it.
 			switch(m_siteSettings.sessionStateSettings.mode)
 			{
 				case "InProc":
@@ -359,7 +359,8 @@ namespace MMWebConfig
 					this.radSQLServer.Checked = true;
 					break;
 				default:
-					throw new System.Exception("Unrecognised Session state: " + m_siteSettings.sessionStateSettings.mode);
+					m_sessionStateMode = SessionState.ssOther;
+					break;
 			}
 			this.txtSQLConnString.Text = m_siteSettings.sessionStateSettings.sqlConnectionString;
 			this.txtStateConnString.Text = m_siteSettings.sessionStateSettings.stateConnectionString;
@@ -402,6 +403,20 @@ namespace MMWebConfig
 			try
 
 			{
+				// In automatic mode the stored keys are left as they were.
+				if (!radAutoGenKeys.Checked)
+				{
+					// Only emptiness is checked here; the key text is stored as given.
+					if (this.txtValidationKey.Text.Length ==0 || this.txtDecryptionKey.Text.Length == 0)
+					{
+						MessageBox.Show("Spam Quarantine Management Config - Error saving advanced settings - You must specify a Validation and Decryption key");
+						this.txtValidationKey.Focus();
+						return;
+					}
+					m_siteSettings.machineKeySettings.validationKey = this.txtValidationKey.Text;
+					m_siteSettings.machineKeySettings.decryptionKey = this.txtDecryptionKey.Text;
+				}
+
 				switch (m_sessionStateMode)
 				{
 					case SessionState.ssInProc:
@@ -420,23 +435,9 @@ namespace MMWebConfig
 						break;
 				}
 
-				// The settings object is written in place before the key check. An early return
-				// therefore leaves the mode and auto-generate flag changed while m_isModified
-				// stays false.
+				// The settings object is written in place after the key check, so an early return
+				// leaves it unchanged.
 				m_siteSettings.machineKeySettings.autoGenerateKeys = this.radAutoGenKeys.Checked;
-				// In automatic mode the stored keys are left as they were.
-				if (!radAutoGenKeys.Checked)
-				{
-					// Only emptiness is checked here; the key text is stored as given.
-					if (this.txtValidationKey.Text.Length ==0 || this.txtDecryptionKey.Text.Length == 0)
-					{
-						MessageBox.Show("Spam Quarantine Management Config - Error saving advanced settings - You must specify a Validation and Decryption key");
-						this.txtValidationKey.Focus();
-						return;
-					}
-					m_siteSettings.machineKeySettings.validationKey = this.txtValidationKey.Text;
-					m_siteSettings.machineKeySettings.decryptionKey = this.txtDecryptionKey.Text;
-				}
 				
 				// The caller reads this flag to know the settings changed. The dialog closes
 				// without setting DialogResult.

@@ -118,7 +118,7 @@ namespace MMWebConfig
 			Microsoft.Win32.RegistryKey root = Microsoft.Win32.Registry.LocalMachine;
 			// OpenSubKey returns null when the key is absent, and GetValue returns null when the
 			// value is absent. Both cases show the same not-installed message and return "".
-			Microsoft.Win32.RegistryKey key = root.OpenSubKey( m_regPath );
+			using( Microsoft.Win32.RegistryKey key = root.OpenSubKey( m_regPath ) )
 			if( key != null )
 			{
 				Object value = key.GetValue( "Location" );
@@ -161,6 +161,8 @@ namespace MMWebConfig
 				if(!qManager.RegisterSSM( SSMUrl ))
 					throw new System.Exception("Could not write site URL to the registry.");
 			}
+			else
+				throw new System.Exception("Could not connect to the Array Manager to write the site URL.");
 
 		}
 
@@ -334,6 +336,7 @@ namespace MMWebConfig
 		{
 			long loginMethod;
 			string errMsg;
+			bool iisChanged = false;
 			
 			try
 			{
@@ -373,6 +376,7 @@ namespace MMWebConfig
 					}
 
 					this.m_objIIS.SaveIISAuthSettings( loginMethod, this.TimeOutMinutes );
+					iisChanged = true;
 
 					// update settings
 					webSiteSettings.siteURLSettings.siteURL = this.urlTextBox.Text;
@@ -394,8 +398,7 @@ namespace MMWebConfig
 					
 					// The registry write runs before webSiteSettings.Save(), so a failed
 					// connection or RegisterSSM throws into the catch and the config file is
-					// restored before anything is written to it. If Connect returns false here,
-					// nothing is registered and no exception is raised.
+					// restored before anything is written to it.
 					SetSSMUrlRegistry(this.serverTextBox.Text,this.portTextBox.Text,
 						this.userTextBox.Text,this.domainTextBox.Text,
 						this.passwordTextBox.Text, this.urlTextBox.Text);
@@ -446,6 +449,10 @@ namespace MMWebConfig
 					if (this.controlError != null) this.controlError.SetError(this.serverTextBox, "Invalid Server");
 					this.serverTextBox.Focus();
 				}
+				// The config file is not yet written when an RPC call fails. A failure after the web
+				// server settings were saved undoes them; one before must not undo an earlier save.
+				if (iisChanged)
+					m_objIIS.RollbackIISChanges();
 			}
 			catch( System.Exception exErr )
 			{

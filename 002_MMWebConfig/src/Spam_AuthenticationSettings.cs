@@ -83,12 +83,11 @@ namespace MMWebConfig
 					break;
 			}
 
-			// Save throws when there is no forms element, even though Load accepted a file without
-			// one.
+			// A missing forms element, which Load accepted, is created for the timeout.
 			XmlNode formsNode = xmlDocument.SelectSingleNode("configuration/system.web/authentication/forms");
 			if(formsNode == null)
 			{
-				throw new Exception("Invalid web.config file. Missing configuration/system.web/authentication/forms node.");
+				formsNode = authenticationNode.AppendChild(xmlDocument.CreateElement("forms"));
 			}
 
 			if(formsNode.Attributes["timeout"] == null)

@@ -101,8 +101,8 @@ namespace MMWebConfig
 			{
 				//Save the keys
 				XmlNode machineKeyNode = systemWebNode.SelectSingleNode("machineKey");
-				// A new element gets both key attributes so the two assignments below always find
-				// them.
+				// A new element gets both key attributes; SetAttribute below adds one that an existing
+				// element lacks. An empty key, read from an element without it, is not written.
 				if(machineKeyNode == null)
 				{
 					machineKeyNode = xmlDocument.CreateElement("machineKey");
@@ -110,8 +110,10 @@ namespace MMWebConfig
 					machineKeyNode.Attributes.Append(xmlDocument.CreateAttribute("decryptionKey"));
 					systemWebNode.AppendChild(machineKeyNode);
 				}
-				machineKeyNode.Attributes["validationKey"].Value = validationKey;
-				machineKeyNode.Attributes["decryptionKey"].Value = decryptionKey;
+				if(validationKey.Length > 0)
+					((XmlElement)machineKeyNode).SetAttribute("validationKey", validationKey);
+				if(decryptionKey.Length > 0)
+					((XmlElement)machineKeyNode).SetAttribute("decryptionKey", decryptionKey);
 			}			
 		}
 	}

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
@@ -81,6 +82,12 @@ namespace MMWeb.Tests
 		string Config(string site)
 		{
 			return Path.Combine(m_dir, site, "Web.config");
+		}
+
+		/// <summary>Edits the copy of a site's Web.config as a person might by hand.</summary>
+		void Edit(string site, string pattern, string replacement)
+		{
+			File.WriteAllText(Config(site), Regex.Replace(File.ReadAllText(Config(site)), pattern, replacement, RegexOptions.Singleline));
 		}
 
 		static T Find<T>(Control parent, string name) where T : Control
@@ -251,6 +258,78 @@ namespace MMWeb.Tests
 			Assert.Equal("StateServer", doc.SelectSingleNode("configuration/system.web/sessionState/@mode").Value);
 			Assert.Matches("^[0-9A-F]{128}$", validationKey);
 			Assert.Equal(validationKey, doc.SelectSingleNode("configuration/system.web/machineKey/@validationKey").Value);
+		}
+
+		/// <summary>Opens the quarantine tab's advanced settings, answers them, then saves the tab.</summary>
+		void AnswerAdvancedAndSave(Action<SpamMgmt_Advanced> answer)
+		{
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				TabControl tabs = Find<TabControl>(form, "tabControl");
+				tabs.SelectedIndex = 1;
+				using (new Dialogs<SpamMgmt_Advanced>(answer))
+				{
+					Find<Button>(tabs.TabPages[1], "advancedButton").PerformClick();
+					Find<TextBox>(tabs.TabPages[1], "txtMailsPerPage").Text = "3";
+					Find<Button>(form, "btnApply").PerformClick();
+				}
+			}
+		}
+
+		[Fact]
+		public void AdvancedKeepsSessionStateOffAndAddsKeysToAMachineKeyWithoutThem()
+		{
+			Edit("004_MMWebMail", "<sessionState mode=\"InProc\"", "<sessionState mode=\"Off\"");
+			Edit("004_MMWebMail", "<machineKey [^>]*>", "<machineKey validation=\"SHA1\" />");
+			string validationKey = null;
+			AnswerAdvancedAndSave(d =>
+			{
+				Find<Button>(d, "btnGenerateKeys").PerformClick();
+				validationKey = Find<TextBox>(d, "txtValidationKey").Text;
+				Find<Button>(d, "btnOK").PerformClick();
+			});
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Config("004_MMWebMail"));
+			Assert.Equal("Off", doc.SelectSingleNode("configuration/system.web/sessionState/@mode").Value);
+			Assert.Equal(validationKey, doc.SelectSingleNode("configuration/system.web/machineKey/@validationKey").Value);
+		}
+
+		[Fact]
+		public void AdvancedOKRefusedForMissingKeysAndThenCancelledChangesNothing()
+		{
+			Edit("004_MMWebMail", "<machineKey [^>]*>", "");
+			AnswerAdvancedAndSave(d =>
+			{
+				Find<RadioButton>(d, "radStateServer").Checked = true;
+				Find<RadioButton>(d, "radSpecifyAuthKeys").Checked = true;
+				Find<Button>(d, "btnOK").PerformClick();
+				Find<Button>(d, "btnCancel").PerformClick();
+			});
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Config("004_MMWebMail"));
+			Assert.Equal("3", new AppSettings().GetSettingValue(doc, "SSMPageSize"));
+			Assert.Equal("InProc", doc.SelectSingleNode("configuration/system.web/sessionState/@mode").Value);
+			Assert.Null(doc.SelectSingleNode("configuration/system.web/machineKey"));
+		}
+
+		[Fact]
+		public void BothTabsSaveAWindowsConfigWithoutAFormsElement()
+		{
+			Edit("003_MMWebConsole", "<authentication mode=\"Forms\">.*?</authentication>", "<authentication mode=\"Windows\" />");
+			Edit("004_MMWebMail", "<authentication mode=\"Forms\">.*?</authentication>", "<authentication mode=\"Windows\" />");
+			AdminWebConsole console = new AdminWebConsole();
+			Assert.True(console.OnEnter());
+			Find<TextBox>(console, "usrTextBox").Text = "config";
+			Find<TextBox>(console, "domainTextBox").Text = "ARRAY";
+			Find<TextBox>(console, "pwdTextBox").Text = "config123";
+			SpamSelfMgmt mail = new SpamSelfMgmt();
+			Assert.True(mail.OnEnter());
+			using (new Dialogs<Form>(null))
+			{
+				Assert.True(console.SaveSettings(true));
+				Assert.True(mail.SaveSettings(true));
+			}
 		}
 
 		class Tab : MarshalTabBase

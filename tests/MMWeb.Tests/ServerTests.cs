@@ -70,6 +70,7 @@ namespace MMWeb.Tests
 
 			MMDomainDetails details = manager.GetSenderDomainDetails(1, "example.net", false);
 			Assert.Equal(new[] { "mx1.example.net", "mx2.example.net" }, Array.ConvertAll(details.MXDetails, mx => mx.Name));
+			Assert.Equal("1 Days, 3 Hours, 5 Mins", details.MXDetails[1].TimeToLiveString);
 			Assert.Equal(2, details.Messages.Length);
 			Assert.Equal("Quarterly figures", details.Messages[0].Subject);
 
