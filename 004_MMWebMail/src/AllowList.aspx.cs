@@ -118,6 +118,7 @@ namespace MMWebMail
 					Session["CurrentUser"] = this.User.Identity.Name;
 				}
 				addressDropDownList.SelectedValue = (string)Session["CurrentUser"];
+				Session["CurrentUser"] = addressDropDownList.SelectedValue;
 			}
 			catch(Exception e)
 			{

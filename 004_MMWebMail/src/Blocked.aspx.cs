@@ -81,7 +81,6 @@ namespace MMWebMail
 			{	//first time page has been loaded
 				count = 0;
 				MMPage.SetLogoutLink(logoutHyperlink);
-				LoadFolderDropdownList();
 				
 				deleteLinkButton.Attributes["OnClick"] = "return CheckSelection('Delete this message?', 'Delete these messages?' )";
 				deleteImagebutton.Attributes["OnClick"] = "return CheckSelection('Delete this message?', 'Delete these messages?' )";
@@ -109,6 +108,7 @@ namespace MMWebMail
 				{
 					Session["currentFolder"] = int.Parse(Request.QueryString["folder"]);
 				}
+				LoadFolderDropdownList();
 				
 				if(Session["emailSortOrder"]==null)
 				{
@@ -155,10 +155,11 @@ namespace MMWebMail
 				folderDropdownlist.DataTextField = "FolderName";
 				folderDropdownlist.DataValueField = "FolderID";
 				folderDropdownlist.DataBind();
-				// With no folders, currentFolder is left unset, and PopulateDataGrid then shows
+				// With no folders, currentFolder is cleared, and PopulateDataGrid then shows
 				// nothing.
 				if(folders.Length==0)
 				{	//no folders are assigned.
+					Session["currentFolder"] = null;
 					return;
 				}
 
@@ -171,9 +172,11 @@ namespace MMWebMail
 				{
 					try
 					{
-						// Throws when the remembered folder, for example one taken from the query
-						// string, is not in the list, and the first folder is used instead.
+						// Throws, or leaves the first folder selected, when the remembered folder, for
+						// example one taken from the query string, is not in the list; the first
+						// folder is used instead.
 						folderDropdownlist.SelectedValue = ((int)Session["currentFolder"]).ToString();
+						Session["currentFolder"] = int.Parse(folderDropdownlist.SelectedValue);
 					}
 					catch(Exception)
 					{	//captures if dropdownlist doesn't have selected folder
@@ -208,6 +211,7 @@ namespace MMWebMail
 				// run first in the same request.
 				Session["DataArray"] = DataSource.GetDataSource(Session).GetMailDataPage((string)Session["CurrentUser"], selectedFolder, MMPage.m_pageSize, (int)Session["pageIndex"], ref availablePageCount, (string)Session["emailSortOrder"],(bool)Session["ascendingSort"], Server);
 				Session["AvailablePages"] = availablePageCount;
+				Session["pageIndex"] = System.Math.Min((int)Session["pageIndex"], availablePageCount-1);
 				BindGrid();
 			}
 			catch(Exception ex)
@@ -308,16 +312,16 @@ namespace MMWebMail
 		
 		/// <summary>
 		/// Builds the client confirmation texts around the selected account; the value is inserted
-		/// into the script text without escaping.
+		/// into the script text as an escaped string.
 		/// </summary>
 		private void UpdateSafeSendersMessage()
 		{
 			safeSendersLinkButton.Attributes["OnClick"] = 
-			"return CheckSelection('Add this address to the Safe Senders list for " + addressDropDownList.SelectedValue + "? (Message will be unblocked as well.)', " +
-				 "'Add these addresses to the Safe Senders list for "+ addressDropDownList.SelectedValue + "? (Messages will be unblocked as well.)')";
+			"return CheckSelection('Add this address to the Safe Senders list for " + HttpUtility.JavaScriptStringEncode(addressDropDownList.SelectedValue) + "? (Message will be unblocked as well.)', " +
+				 "'Add these addresses to the Safe Senders list for "+ HttpUtility.JavaScriptStringEncode(addressDropDownList.SelectedValue) + "? (Messages will be unblocked as well.)')";
 			safeSendersImageButton.Attributes["OnClick"] =
-				"return CheckSelection('Add this address to the Safe Senders list for " + addressDropDownList.SelectedValue + "? (Message will be unblocked as well.)', " +
-				"'Add these addresses to the Safe Senders list for "+ addressDropDownList.SelectedValue + "? (Messages will be unblocked as well.)')";
+				"return CheckSelection('Add this address to the Safe Senders list for " + HttpUtility.JavaScriptStringEncode(addressDropDownList.SelectedValue) + "? (Message will be unblocked as well.)', " +
+				"'Add these addresses to the Safe Senders list for "+ HttpUtility.JavaScriptStringEncode(addressDropDownList.SelectedValue) + "? (Messages will be unblocked as well.)')";
 			safeSendersImageButton.Attributes["OnMouseOver"] = "addSpan.style.backgroundColor='#d9dce6';safeSendersLinkButton.style.color='#FF6633';safeSendersLinkButton.style.textDecoration='underline'";
 			safeSendersImageButton.Attributes["OnMouseOut"] = "addSpan.style.backgroundColor='';safeSendersLinkButton.style.color='';safeSendersLinkButton.style.textDecoration=''";
 		}
@@ -400,8 +404,8 @@ namespace MMWebMail
 					links[i].NavigateUrl = null;
 					links[i].Style["TEXT-DECORATION"] = "none";
 				}
-				// This runs after SetupPagingControls writes "...", so that text is replaced by a
-				// page number whenever the link is in range.
+				// SetupPagingControls writes "..." over the first and last labels afterwards when
+				// there are pages beyond them.
 				links[i].Text = "" + (firstControlPageIndex + i + 1);
 			}
 		}
@@ -433,6 +437,7 @@ namespace MMWebMail
 			// 12 gives a first index of 8 and links 9 through 18; page 28 is capped at 20 so the
 			// window ends at page 30.
 			int firstControlPageIndex = System.Math.Max(0, System.Math.Min(pageIndex-4, availablePageCount-10));
+			SetLinksNavigateUrls(firstControlPageIndex, availablePageCount, pageIndex, links);
 			if(firstControlPageIndex != 0)
 			{
 				pageLink1.Text = "...";
@@ -441,11 +446,14 @@ namespace MMWebMail
 			{
 				pageLink10.Text = "...";
 			}
-			SetLinksNavigateUrls(firstControlPageIndex, availablePageCount, pageIndex, links);
 		}
 
 		private void ChangeSort(string sortOn)
 		{
+			if(refreshBlocker.BlockControlEvents)
+			{
+				return;
+			}
 			if( (string)Session["emailSortOrder"] == sortOn )
 			{	//user is resorting on the existing column, reverse order
 				// Clicking the same column header again reverses the order; a new column starts
@@ -464,6 +472,7 @@ namespace MMWebMail
 	
 		private void mailDataList_ItemCommand(object source, DataListCommandEventArgs e)
 		{
+			CheckForSessionTimeout();
 			switch(e.CommandName)
 			{
 				case "attachmentSort":

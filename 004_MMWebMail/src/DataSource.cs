@@ -154,6 +154,7 @@ namespace MMWebMail
 			System.Collections.ArrayList allData = new System.Collections.ArrayList();
 			allData.AddRange( dataPage );
 			availablePageCount = (allData.Count - 1) / pageSize + 1;
+			pageIndex = Math.Min( pageIndex, availablePageCount - 1 );
 
 			allData.Sort( new EmailComparer( sortField, ascending ) );
 			

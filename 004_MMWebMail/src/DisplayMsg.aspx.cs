@@ -85,8 +85,8 @@ namespace MMWebMail
 				unblockImagebutton.Attributes["OnMouseOver"]="unblockLinkButton.style.color='#FF6633';unblockLinkButton.style.textDecoration='underline'";
 				unblockImagebutton.Attributes["OnMouseOut"]="unblockLinkButton.style.color='';unblockLinkButton.style.textDecoration=''";
 
-				safeSendersLinkButton.Attributes["OnClick"]="return confirm('Add this address to the Safe Senders list for " + (string)Session["CurrentUser"] +"? (Message will be unblocked as well.)')";
-				safeSendersImagebutton.Attributes["OnClick"]="return confirm('Add this address to the Safe Senders list for " + (string)Session["CurrentUser"] +"? (Message will be unblocked as well.)')";
+				safeSendersLinkButton.Attributes["OnClick"]="return confirm('Add this address to the Safe Senders list for " + HttpUtility.JavaScriptStringEncode((string)Session["CurrentUser"]) +"? (Message will be unblocked as well.)')";
+				safeSendersImagebutton.Attributes["OnClick"]="return confirm('Add this address to the Safe Senders list for " + HttpUtility.JavaScriptStringEncode((string)Session["CurrentUser"]) +"? (Message will be unblocked as well.)')";
 				safeSendersImagebutton.Attributes["OnMouseOver"]="safeSendersLinkButton.style.color='#FF6633';safeSendersLinkButton.style.textDecoration='underline'";
 				safeSendersImagebutton.Attributes["OnMouseOut"]="safeSendersLinkButton.style.color='';safeSendersLinkButton.style.textDecoration=''";
 
@@ -120,11 +120,8 @@ namespace MMWebMail
 				subjectLabel.Text=HttpUtility.HtmlEncode(emailmessage.Subject);
 				toLabel.Text=HttpUtility.HtmlEncode(emailmessage.Recipient);
 
-				if(emailmessage.hasAttachments)
-				{
-					attachmentIcon.Visible=true;
-					attachmentLabel.Visible=true;
-				}
+				attachmentIcon.Visible=emailmessage.hasAttachments;
+				attachmentLabel.Visible=emailmessage.hasAttachments && !Authenticator.IsWindowsAuthentication(User.Identity);
 				this.bodyLabel.Text=DataSource.GetDataSource(Session).GetMessageBody(emailmessage);
 
 
@@ -195,6 +192,8 @@ namespace MMWebMail
 				subjectLabel.Text=HttpUtility.HtmlEncode(newEmailMessage.Subject);
 				toLabel.Text=HttpUtility.HtmlEncode(newEmailMessage.Recipient);
 				bodyLabel.Text=DataSource.GetDataSource(Session).GetMessageBody(newEmailMessage);
+				attachmentIcon.Visible=newEmailMessage.hasAttachments;
+				attachmentLabel.Visible=newEmailMessage.hasAttachments && !Authenticator.IsWindowsAuthentication(User.Identity);
 				Session["DisplayEmail"]=newEmailMessage;
 				EnableNextPreviousButtons();
 			}
@@ -234,6 +233,8 @@ namespace MMWebMail
 				subjectLabel.Text=HttpUtility.HtmlEncode(newEmailMessage.Subject);
 				toLabel.Text=HttpUtility.HtmlEncode(newEmailMessage.Recipient);
 				bodyLabel.Text=DataSource.GetDataSource(Session).GetMessageBody(newEmailMessage);
+				attachmentIcon.Visible=newEmailMessage.hasAttachments;
+				attachmentLabel.Visible=newEmailMessage.hasAttachments && !Authenticator.IsWindowsAuthentication(User.Identity);
 				Session["DisplayEmail"]=newEmailMessage;
 				EnableNextPreviousButtons();
 
@@ -296,7 +297,7 @@ namespace MMWebMail
 				newPageIndex++;
 			else
 				newPageIndex--;
-			Session["DataArray"]=DataSource.GetDataSource(Session).GetMailDataPage(user,folderName,m_pageSize,newPageIndex,ref newAvailablePages,(string)Session["emailSortOrder"],false,Server);
+			Session["DataArray"]=DataSource.GetDataSource(Session).GetMailDataPage(user,folderName,m_pageSize,newPageIndex,ref newAvailablePages,(string)Session["emailSortOrder"],(bool)Session["ascendingSort"],Server);
 			Session["AvailablePages"]=newAvailablePages;
 			Session["pageIndex"]=newPageIndex;
 			return true;

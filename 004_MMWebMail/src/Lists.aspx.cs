@@ -165,9 +165,10 @@ namespace MMWebMail
 				{
 					Session["CurrentUser"] = User.Identity.Name;
 				}
-				// Throws if the session account is not among the listed ones, and the handler then
-				// goes to the error page.
+				// Throws if the session account is not among the listed ones (the handler then goes to
+				// the error page), or leaves the first one selected; the session follows the list.
 				addressDropDownList.SelectedValue=(string)Session["CurrentUser"];		
+				Session["CurrentUser"]=addressDropDownList.SelectedValue;
 			}
 			catch(Exception ex)
 			{

@@ -59,6 +59,13 @@ namespace MMWeb.Tests
 			return subjects;
 		}
 
+		/// <summary>The apostrophes that open or close a string in the confirmation script of that control.</summary>
+		int ScriptQuotes(string id)
+		{
+			string script = System.Net.WebUtility.HtmlDecode(Regex.Match(m_site.Html, "id=\"" + id + "\" OnClick=\"([^\"]*)\"").Groups[1].Value);
+			return Regex.Matches(script, @"(?<!\\)'").Count;
+		}
+
 		/// <summary>The entries of a list box on the page.</summary>
 		static string Entries(string html, string listBox)
 		{
@@ -125,10 +132,18 @@ namespace MMWeb.Tests
 			m_site.Get("blocked.aspx?Page=1&Folder=3");
 			Assert.DoesNotContain(first[0], Subjects());
 
+			string form = m_site.Html;
+			Uri page = m_site.Url;
 			Click("From");
 			MatchCollection senders = Regex.Matches(m_site.Html, @"<td>([^<@]+@[^<]+)</td>\s*<td>alice@example.com</td>");
 			Assert.Equal(2, senders.Count);
 			Assert.True(string.CompareOrdinal(senders[0].Groups[1].Value, senders[1].Groups[1].Value) < 0);
+			string[] sorted = Subjects();
+			// A browser's refresh posts the same form again.
+			m_site.Html = form;
+			m_site.Url = page;
+			Click("From");
+			Assert.Equal(sorted, Subjects());
 
 			m_site.PostBack("addressDropDownList", "bob@example.com");
 			Assert.Contains("You have won!", Subjects());
@@ -137,7 +152,31 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void MessageShowsThePreviousAndNextAcrossPages()
+		public void BlockedMailOfAFolderNotPublishedOrAPagePastTheLastShowsTheFirstFolderOrTheLastPage()
+		{
+			SignInAsAlice();
+			m_site.Get("blocked.aspx?Page=1&Folder=3");
+			string[] last = Subjects();
+			m_site.Get("blocked.aspx?Page=5&Folder=3");
+			Assert.Equal(last, Subjects());
+			Assert.DoesNotContain("Page=6", m_site.Html);
+
+			m_site.Get("blocked.aspx?Folder=4");
+			Assert.DoesNotContain("Security alert for your account", m_site.Html);
+			Assert.Contains("<option selected=\"selected\" value=\"3\">Spam</option>", m_site.Html);
+		}
+
+		[Fact]
+		public void MessageClickedOnceTheSessionExpiredTellsOfTheTimeout()
+		{
+			SignInAsAlice();
+			m_site.Get("blocked.aspx");
+			m_site.Expire("MMWebMail_SessionId");
+			Assert.Contains("It has timed out.", Click(Subjects()[0]));
+		}
+
+		[Fact]
+		public void MessageShowsThePreviousAndNextAcrossPagesWithTheirAttachmentsAndSortOrder()
 		{
 			SignInAsAlice();
 			m_site.Get("blocked.aspx");
@@ -145,13 +184,28 @@ namespace MMWeb.Tests
 			Click(first[1]);
 			Assert.EndsWith("/DisplayMsg.aspx", m_site.Url.AbsolutePath);
 			Assert.Contains(">" + first[1] + "</span>", m_site.Html);
+			Assert.Contains("id=\"attachmentIcon\"", m_site.Html);
 
+			string form = m_site.Html;
 			Click("Next");
 			Assert.DoesNotContain(">" + first[1] + "</span>", m_site.Html);
+			Assert.DoesNotContain("id=\"attachmentIcon\"", m_site.Html);
+			// A browser's refresh posts the same form again.
+			m_site.Html = form;
+			Click("Next");
+			Assert.DoesNotContain("id=\"attachmentIcon\"", m_site.Html);
 			Click("Previous");
 			Assert.Contains(">" + first[1] + "</span>", m_site.Html);
+			Assert.Contains("id=\"attachmentIcon\"", m_site.Html);
 			Click("Previous");
 			Assert.Contains(">" + first[0] + "</span>", m_site.Html);
+			Assert.DoesNotContain("id=\"attachmentIcon\"", m_site.Html);
+
+			m_site.Get("blocked.aspx");
+			Click("From");
+			Click("You have won!");
+			Click("Next");
+			Assert.Contains(">Cheap medicines online</span>", m_site.Html);
 		}
 
 		[Fact]
@@ -250,6 +304,33 @@ namespace MMWeb.Tests
 			Assert.DoesNotContain(">*@junk.example</option>", own);
 			Assert.DoesNotContain("offers@spam.example", own);
 			Assert.Contains(">pest@example.net</option>", Entries(again.PostBack("addressDropDownList", "bob@example.com"), "alwaysBlockList"));
+		}
+
+		[Fact]
+		public void DelegatingAccountWithAnApostropheIsQuotedInTheConfirmationsAndLeavesTheListsOnceItWithdraws()
+		{
+			SiteSession hara = new SiteSession(m_sites.MailUrl);
+			hara.Get("Default.aspx");
+			hara.PostBack("Button1", "Register");
+			hara.PostBack("emailTextBox", "o'hara@example.com", "submitButton", "Send password");
+			SignIn(hara, "o'hara@example.com", Regex.Match(Sent("o'hara@example.com", "Your spam quarantine password"), @"Password: (\S+)").Groups[1].Value);
+			hara.Get("delegate.aspx");
+			hara.PostBack("addressTextBox", "alice@example.com", "addButton", "Add");
+
+			SignInAsAlice();
+			m_site.Get("blocked.aspx");
+			Click(Subjects()[0]);
+			m_site.Get("blocked.aspx");
+			m_site.PostBack("addressDropDownList", "o'hara@example.com");
+			Assert.Equal(4, ScriptQuotes("safeSendersLinkButton"));
+			// Forward again to the message, now for o'hara.
+			m_site.Get("DisplayMsg.aspx");
+			Assert.Equal(2, ScriptQuotes("safeSendersLinkButton"));
+
+			m_site.Get("blocklist.aspx");
+			m_site.PostBack("addressDropDownList", "o'hara@example.com");
+			hara.PostBack("delegateList", "alice@example.com", "removeDelegate", "Remove");
+			Assert.Contains(">winner@lottery.example</option>", Entries(m_site.Get("blocklist.aspx"), "alwaysBlockList"));
 		}
 
 		[Fact]

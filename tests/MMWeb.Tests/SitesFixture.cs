@@ -156,6 +156,12 @@ namespace MMWeb.Tests
 			return Send(WebRequest.CreateHttp(m_baseUrl + path), null);
 		}
 
+		/// <summary>Drops the cookie of that name: without its session cookie the site meets the next request as one whose session expired.</summary>
+		public void Expire(string cookie)
+		{
+			m_cookies.GetCookies(new Uri(m_baseUrl))[cookie].Expired = true;
+		}
+
 		/// <summary>Posts the last page's form back to its own address with these fields added.</summary>
 		public string PostBack(params string[] namesAndValues)
 		{
