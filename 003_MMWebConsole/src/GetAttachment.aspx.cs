@@ -87,19 +87,28 @@ namespace MMWebConsole
 			MessageComponent	curItem = 
 				l_msgDetails[(uint)m_CompIdx];
 			Response.ContentType = GetMimeType(curItem);
+			// The component comes from the mail, so a document shown inline is sandboxed: it runs
+			// with no scripts and outside the console's origin.
+			Response.AppendHeader("Content-Security-Policy", "sandbox");
 			MessageComponentData mailComponentData = new MessageComponentData(MAX_DATA_SIZE);
 			// The component is read in chunks of up to 0x4000 (16384) bytes, with the offset
 			// advanced by the bytes each read used. If every read fills the buffer, 40000 bytes
 			// take three reads: 16384, 16384 and 7232.
-			for(uint offset = 0;
-			    offset < curItem.Size;
-				offset += mailComponentData.SizeUsed)
+			try
 			{
-				l_Mails.GetMessageComponent(ref l_msgDetailContext, curItem.Path,
-											offset, MAX_DATA_SIZE, ref mailComponentData);
-	            Response.BinaryWrite(mailComponentData.Bytes);
+				for(uint offset = 0;
+				    offset < curItem.Size;
+					offset += mailComponentData.SizeUsed)
+				{
+					l_Mails.GetMessageComponent(ref l_msgDetailContext, curItem.Path,
+												offset, MAX_DATA_SIZE, ref mailComponentData);
+		            Response.BinaryWrite(mailComponentData.Bytes);
+				}
 			}
-			l_Mails.CloseMailDetail(l_msgDetailContext);
+			finally
+			{
+				l_Mails.CloseMailDetail(l_msgDetailContext);
+			}
 		}
 
 		private void SendComponentData()
@@ -129,15 +138,21 @@ namespace MMWebConsole
 			MessageComponentData mailComponentData = new MessageComponentData(MAX_DATA_SIZE);
 			// The attachment disposition makes the browser save the file rather than display it.
 			Response.AppendHeader("content-disposition", "attachment;filename=" + QuoteHeaderValue(attachmentFileName));
-			for(uint offset = 0;
-			    offset < curItem.Size;
-				offset += mailComponentData.SizeUsed)
+			try
 			{
-				l_Mails.GetMessageComponent(ref l_msgDetailContext, curItem.Path,
-											offset, MAX_DATA_SIZE, ref mailComponentData);
-	            Response.BinaryWrite(mailComponentData.Bytes);
+				for(uint offset = 0;
+				    offset < curItem.Size;
+					offset += mailComponentData.SizeUsed)
+				{
+					l_Mails.GetMessageComponent(ref l_msgDetailContext, curItem.Path,
+												offset, MAX_DATA_SIZE, ref mailComponentData);
+		            Response.BinaryWrite(mailComponentData.Bytes);
+				}
 			}
-			l_Mails.CloseMailDetail(l_msgDetailContext);
+			finally
+			{
+				l_Mails.CloseMailDetail(l_msgDetailContext);
+			}
 		}
 
 		/// <summary>

@@ -72,7 +72,7 @@ namespace MMWebConsole
             if (	(Request.Form["txtUsername"] != null) && 
                 (Request.Form["txtPwd"] != null) && 
                 (Request.Form["txtUsername"].Length > 0) &&
-                (Request.Form["txtPwd"] != null))
+                (Request.Form["txtPwd"].Length > 0))
             {
                 m_user = Request.Form["txtUsername"].ToString();
                 m_pwd = Request.Form["txtPwd"].ToString();

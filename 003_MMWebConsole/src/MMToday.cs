@@ -103,7 +103,7 @@ namespace MMWebConsole
 
 			if( m_stats == null )
 			{
-				Response.Redirect( "Error.aspx?Msg=" + consoleServers.ErrorMsg, true );
+				Response.Redirect( "Error.aspx?Msg=" + HttpUtility.UrlEncode( consoleServers.ErrorMsg ), true );
 			}
 
 			m_spamCensorDetails = consoleServers.GetSpamCensorData();
@@ -129,7 +129,7 @@ namespace MMWebConsole
 
 			if(m_spamCensorUpdateFailed)
 			{
-				m_spamCensorLastChk = m_spamCensorLastChk + "Failed: " + m_spamCensorUpdateFailedReason;
+				m_spamCensorLastChk = m_spamCensorLastChk + " Failed: " + m_spamCensorUpdateFailedReason;
 			}
 
 

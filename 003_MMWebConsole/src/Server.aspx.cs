@@ -67,7 +67,7 @@ namespace MMWebConsole
 				if(selectedList == null)
 					selectedList = string.Empty;
 
-				string[] selected = selectedList.Split(new char[]{','});
+				string[] selected = selectedList.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 
 
 				switch(m_mode)
@@ -511,6 +511,9 @@ namespace MMWebConsole
                 if(elems.Length == 2)
                 {
                     MMDomainDetails domInfo = m_serverInfo.GetSenderDomainDetails(m_serverId, elems[0], bool.Parse(elems[1]));
+                    // A domain that has left the queue since the page was shown has nothing to kill.
+                    if(domInfo == null)
+                        continue;
 
                     foreach(Message msg in domInfo.Messages)
                     {

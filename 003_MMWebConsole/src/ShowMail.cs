@@ -174,12 +174,17 @@ namespace MMWebConsole
 
             m_MsgName = currMsg.MessageName;
 
-            DisplayComponents();
-            DisplayLog();
-
-            if ( ! m_details.IsHistory)
+            try
             {
-                m_mails.CloseMailDetail(m_context);
+                DisplayComponents();
+                DisplayLog();
+            }
+            finally
+            {
+                if ( ! m_details.IsHistory)
+                {
+                    m_mails.CloseMailDetail(m_context);
+                }
             }
 
             m_msgIsInTrash = (currMsg.Deleted == MessageDeletedValue.delTrash);
@@ -310,7 +315,6 @@ namespace MMWebConsole
 
 		private void DisplayLog()
 		{
-            uint dataSize = 16 * 1024;
 			if (!m_details.IsHistory)
 			{
                 uint logSize = 4000 * 1000;  
@@ -320,7 +324,7 @@ namespace MMWebConsole
 				{
 					try
 					{
-						m_mails.GetMessageComponent(ref m_context, "LOG", start,dataSize, ref compobj);
+						m_mails.GetMessageComponent(ref m_context, "LOG", start,logSize, ref compobj);
 					}
 					catch (Exception)
 					{
@@ -369,7 +373,7 @@ namespace MMWebConsole
 			DelMessageFlag deleteOption;
 
 			string [] msgIDs = {m_MsgIdx.ToString()};
-			CreateMessageProps(msgIDs, m_CurrPage, ShowMailFrom.smfMails,ref selMessages, ref tmpMoreMsgs);
+			CreateMessageProps(msgIDs, m_CurrPage, m_showFrom,ref selMessages, ref tmpMoreMsgs);
 
 			deleteOption = DelMessageFlag.dmfRestore;
            

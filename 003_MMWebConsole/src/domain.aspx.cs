@@ -37,7 +37,7 @@ namespace MMWebConsole
 			if(action != null && action.Length > 0)
 			{
 				string ret = Request.Form["chkMail"];
-				string[] ids = ret.Split(',');
+				string[] ids = (ret == null) ? new string[0] : ret.Split(',');
 				bool notify;
 				switch (action)
 				{

@@ -47,7 +47,7 @@ namespace MMWebConsole
 				string outMsg = null;
 				if(!consoleLogin.Validate(ref outMsg))
 				{
-					Response.Redirect("Error.aspx?Mode=1&Msg=" + outMsg, true);
+					Response.Redirect("Error.aspx?Mode=1&Msg=" + HttpUtility.UrlEncode(outMsg), true);
 				}
 			}
 		}

@@ -26,6 +26,14 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
+		public void EmptyPasswordIsRefusedWithTheRequiredMessage()
+		{
+			string html = m_browser.PostBack("txtUsername", "ARRAY\\admin", "txtPwd", "");
+
+			Assert.Contains("You must enter a username and a password.", html);
+		}
+
+		[Fact]
 		public void AccountWithoutTheConsoleRightIsRefused()
 		{
 			string html = m_browser.PostBack("txtUsername", "ARRAY\\config", "txtPwd", "config123");

@@ -153,5 +153,32 @@ namespace MMWeb.Tests
 			// Still in the history, now in the recycle bin.
 			Assert.EndsWith(",6,2", RowValue("Project archive"));
 		}
+
+		[Fact]
+		public void HtmlComponentShownOnItsOwnIsSandboxed()
+		{
+			m_console.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
+			string index = RowValue("Your weekly offers");
+
+			Assert.Contains("<h1>Weekly offers</h1>", m_console.Get("GetAttachment.aspx?MsgIdx=" + index + "&CompIdx=1&ShowFrom=1"));
+			Assert.Equal("sandbox", m_console.Headers["Content-Security-Policy"]);
+		}
+
+		[Fact]
+		public void MessageFoundInTheRecycleBinIsTheOneRestored()
+		{
+			m_console.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
+			m_console.PostBack("hidMode", "1", "chkMail", RowValue("Your weekly offers"), "hidSortExpression", "", "hidSortAscending", "True");
+			m_console.Get("Mails.aspx?folderid=2");
+			m_console.Get("FindMail.aspx?from=1");
+			m_console.PostBack("hidMode", "7", "from", "1", "radArrival", "0", "cmbMsgSize", "1", "cmbClassification", "0", "cmbFolder", "2", "txtSubject", "weekly", "cmbToFrom", "3");
+			Assert.Equal(new[] { "Your weekly offers" }, Subjects());
+
+			m_console.Get("ShowMail.aspx?MsgID=0&ShowFrom=3");
+			m_console.PostBack("hidShowMailMode", "4", "hidMsgID", "0");
+
+			m_console.Get("Mails.aspx?dayfolderid=3;1&folderid=3");
+			Assert.Contains("Your weekly offers", Subjects());
+		}
 	}
 }

@@ -56,6 +56,12 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
+		public void FailedSpamDefinitionUpdateFollowsTheLastCheck()
+		{
+			Assert.Contains(" Failed: The update server could not be reached.", Text(m_console.Get("MMToday.aspx")));
+		}
+
+		[Fact]
 		public void AlertsAreListedNewestFirstAndSortedByServer()
 		{
 			// The links spell the page Alerts.aspx; the file is alerts.aspx.
@@ -137,6 +143,23 @@ namespace MMWeb.Tests
 			Assert.DoesNotContain("B4F0A10A.0005", domain);
 			Assert.Contains("B4F0A112.0006", domain);
 			Assert.Contains("To: alice@example.com", m_sites.OutboxMail("Undeliverable: Invoice 1042"));
+		}
+
+		[Fact]
+		public void DomainKillWithNoMessageTickedKillsNothing()
+		{
+			m_console.Get("domain.aspx?serverId=1&domainName=example.org&specialRoute=True");
+
+			Assert.Contains("B4F0A112.0006 alice.smith@example.com", Text(m_console.PostBack("hidAction", "killmsg")));
+		}
+
+		[Fact]
+		public void KillQueueForADomainNoLongerQueuedStaysOnTheServerPage()
+		{
+			m_console.Get("Server.aspx?ServerId=1&ServiceId=-1");
+			m_console.PostBack("hidMode", "6", "hidNotify", "0", "chkMail", "example.com+False");
+
+			Assert.Equal("/Server.aspx", m_console.Url.AbsolutePath);
 		}
 	}
 }

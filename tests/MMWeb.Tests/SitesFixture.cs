@@ -145,6 +145,7 @@ namespace MMWeb.Tests
 		readonly CookieContainer m_cookies = new CookieContainer();
 		public string Html = "";
 		public Uri Url;
+		public WebHeaderCollection Headers;
 
 		public SiteSession(string baseUrl)
 		{
@@ -202,6 +203,7 @@ namespace MMWeb.Tests
 			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
 			{
 				Url = response.ResponseUri;
+				Headers = response.Headers;
 				Html = reader.ReadToEnd();
 			}
 			return Html;
