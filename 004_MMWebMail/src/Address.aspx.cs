@@ -109,6 +109,10 @@ namespace MMWebMail
 				}
 				LoadEmailListBox();
 			}
+			catch(System.Threading.ThreadAbortException)
+			{
+				throw;
+			}
 			catch(Exception ex)
 			{
 				Session["errorMessage"]= ex.Message;
@@ -126,7 +130,7 @@ namespace MMWebMail
 			{
 				Session["CurrentUser"] = this.User.Identity.Name;
 			}
-			if (this.addressTextBox.Text.Trim() != "")
+			if (this.addressTextBox.Text.Trim() != "" && emailValidate.IsValid)
 			{
 				try
 				{

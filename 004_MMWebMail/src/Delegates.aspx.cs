@@ -113,6 +113,10 @@ namespace MMWebMail
 				}
 				LoadDelegateListBox();
 			}
+			catch(System.Threading.ThreadAbortException)
+			{
+				throw;
+			}
 			catch(Exception err)
 			{
 				Session["errorMessage"]=err.Message;
@@ -154,7 +158,7 @@ namespace MMWebMail
 			{
 				Session["CurrentUser"]=User.Identity.Name;
 			}
-            if(addressTextBox.Text.Trim()=="")
+            if(addressTextBox.Text.Trim()=="" || !emailValidate.IsValid)
                 return;
 			try
 			{

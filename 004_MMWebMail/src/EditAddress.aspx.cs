@@ -88,7 +88,8 @@ namespace MMWebMail
 			{
 				Session["CurrentUser"]=User.Identity.Name;
 			}
-            if(addressTextBox.Text.Trim()=="")
+            emailValidate.Validate();
+            if(addressTextBox.Text.Trim()=="" || !emailValidate.IsValid)
                 return;
 			try
 			{

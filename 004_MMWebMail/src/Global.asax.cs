@@ -48,7 +48,8 @@ namespace MMWebMail
 		protected void Application_Start(Object sender, EventArgs e)
 		{
 			MMWebInterface.InitInterface.minitialize();
-			RegisterWithArrayMgr();
+			if (!RegisterWithArrayMgr())
+				System.Diagnostics.Trace.WriteLine("Could not register the site with the Array Manager.");
 			Application["appTitle"] = "Spam Quarantine Management";
 			Application["passwordLink"] = "Change&nbsp;my&nbspSpam&nbsp;Quarantine&nbsp;Management&nbsp;password";
 		}

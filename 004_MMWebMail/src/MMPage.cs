@@ -55,7 +55,7 @@ namespace MMWebMail
 				NameValueCollection appSettings = ConfigurationSettings.AppSettings;
                 string siteURL = appSettings.Get("siteURL").ToLower();
                 
-				if(strRef.IndexOf(siteURL)==-1)
+				if(strRef == null || strRef.ToLower().IndexOf(siteURL)==-1)
 				{
                  //then this does not meet valid reffer requirements
 					server.Transfer("default.aspx");
@@ -86,9 +86,9 @@ namespace MMWebMail
 					// This retrieves the NameValueCollection associated with the location key in web.config.
 					NameValueCollection appSettings = ConfigurationSettings.AppSettings;
                     
-					string isConf = appSettings.Get("isConfigured").ToString();
+					string isConf = appSettings.Get("isConfigured");
 					if(isConf != null)
-						iConf = System.Convert.ToInt16(isConf);
+						int.TryParse(isConf, out iConf);
                     
 					if(iConf == 0  )
 						server.Transfer("NotConfigured.aspx");

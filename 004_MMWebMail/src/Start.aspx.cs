@@ -170,7 +170,7 @@ namespace MMWebMail
         
             dirPath     = baseUrl.Substring( tokenPos );
             
-            if( url.IndexOf( dirPath + "/" ) == -1 )
+            if( !url.ToLower().StartsWith( dirPath + "/" ) || url.StartsWith( "//" ) )
                 url     = "mainmenu.aspx";            
         }
 

@@ -31,9 +31,10 @@ namespace MMWeb.Tests
 		}
 
 		[Fact]
-		public void ConsoleWithoutTheSettingShowsTheNotConfiguredPage()
+		public void SitesWithoutTheSettingShowTheNotConfiguredPage()
 		{
 			Assert.Contains("Not configured", new SiteSession(m_unset.ConsoleUrl).Get("Login.aspx"));
+			Assert.Contains("Not configured", new SiteSession(m_unset.MailUrl).Get("Default.aspx"));
 		}
 
 		[Fact]

@@ -370,6 +370,21 @@ namespace MMWeb.Tests
 			Assert.DoesNotContain("dave@example.com", delegates);
 		}
 
+		[Fact]
+		public void MalformedAddressesAreNeitherAddedNorMailed()
+		{
+			SignInAsAlice();
+			m_site.Get("address.aspx");
+			m_site.PostBack("addressTextBox", "alice at work", "addButton", "Add");
+			Assert.Null(Sent("alice at work", "Confirm your alternate address"));
+
+			m_site.Get("delegate.aspx");
+			m_site.PostBack("addressTextBox", "carol at example", "addButton", "Add");
+			m_site.Get("EditAddress.aspx?action=4");
+			m_site.PostBack("addressTextBox", "dave at example");
+			Assert.DoesNotContain(" at example", Entries(m_site.Get("delegate.aspx"), "delegateList"));
+		}
+
 		/// <summary>The one-click release link of a notification mail: the message's key, RC4 with the message name as key, URL-safe base64.</summary>
 		static string ReleaseLink(string messageName, string key)
 		{
@@ -404,6 +419,38 @@ namespace MMWeb.Tests
 			m_site.Get(ReleaseLink("B5C1D201.0001", key).Replace("B5C1D201.0001", "B5C1D207.0001"));
 			Assert.EndsWith("/Error.aspx", m_site.Url.AbsolutePath);
 			Assert.Null(Sent("alice@example.com", "Last-minute holiday deals"));
+		}
+	}
+
+	/// <summary>The quarantine site when the Array Manager stops under a signed-in user.</summary>
+	public class ArrayManagerStoppedTests : IClassFixture<SitesFixture>
+	{
+		readonly SitesFixture m_sites;
+
+		public ArrayManagerStoppedTests(SitesFixture sites)
+		{
+			m_sites = sites;
+		}
+
+		[Fact]
+		public void ListThatCannotBeReloadedShowsWhyOnTheErrorPage()
+		{
+			// Each list page with Remove clicked while nothing is selected: only the reload runs.
+			string[][] pages = { new[] { "delegate.aspx", "removeDelegate" }, new[] { "address.aspx", "removeButton" } };
+			SiteSession[] sites = { new SiteSession(m_sites.MailUrl), new SiteSession(m_sites.MailUrl) };
+			for (int i = 0; i < 2; i++)
+			{
+				sites[i].Get("Default.aspx");
+				sites[i].PostBack("emailTextBox", "alice@example.com", "passwordTextBox", "alice123", "submitButton", "Log in");
+				sites[i].Get(pages[i][0]);
+			}
+			m_sites.StopArrayManager();
+
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.DoesNotContain("Thread was being aborted", sites[i].PostBack(pages[i][1], "Remove"));
+				Assert.EndsWith("/Error.aspx", sites[i].Url.AbsolutePath);
+			}
 		}
 	}
 }

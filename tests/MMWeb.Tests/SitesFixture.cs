@@ -122,6 +122,16 @@ namespace MMWeb.Tests
 			return Directory.Exists(Outbox) ? Directory.GetFiles(Outbox).Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains("Subject: " + subject + "\r\n")) : null;
 		}
 
+		/// <summary>Stops the Array Manager stand-in under the running sites.</summary>
+		public void StopArrayManager()
+		{
+			using (Process process = Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(m_env["RUN_DIR"], "arraymanager.pid")))))
+			{
+				process.Kill();
+				process.WaitForExit();
+			}
+		}
+
 		public void Dispose()
 		{
 			RunStartScript("stop");
