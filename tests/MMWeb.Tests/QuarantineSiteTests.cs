@@ -22,7 +22,7 @@ namespace MMWeb.Tests
 			m_site = new SiteSession(sites.MailUrl);
 		}
 
-		string SignIn(SiteSession site, string email, string password)
+		internal static string SignIn(SiteSession site, string email, string password)
 		{
 			site.Get("Default.aspx");
 			return site.PostBack("emailTextBox", email, "passwordTextBox", password, "submitButton", "Log in");
@@ -440,8 +440,7 @@ namespace MMWeb.Tests
 			SiteSession[] sites = { new SiteSession(m_sites.MailUrl), new SiteSession(m_sites.MailUrl) };
 			for (int i = 0; i < 2; i++)
 			{
-				sites[i].Get("Default.aspx");
-				sites[i].PostBack("emailTextBox", "alice@example.com", "passwordTextBox", "alice123", "submitButton", "Log in");
+				QuarantineSiteTests.SignIn(sites[i], "alice@example.com", "alice123");
 				sites[i].Get(pages[i][0]);
 			}
 			m_sites.StopArrayManager();
